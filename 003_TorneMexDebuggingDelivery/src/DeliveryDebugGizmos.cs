@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using TorneMex.ECS.Systems.Effects.Delivery;
 using Unity.Mathematics;
 using UnityEngine;
+using UnityEngine.InputSystem;
 
 namespace TorneMex.Debugging.Delivery
 {
@@ -65,6 +66,12 @@ namespace TorneMex.Debugging.Delivery
 
         private void Update()
         {
+            // Consumed before the toggle, so switching off also drops this frame's events.
+            ConsumePending();
+
+            var keyboard = Keyboard.current;
+            if (keyboard != null && keyboard[Key.F3].wasPressedThisFrame)
+                ToggleGizmosShortcut();
         }
 
         private void OnDestroy()
@@ -99,6 +106,12 @@ namespace TorneMex.Debugging.Delivery
         [RuntimeInitializeOnLoadMethod]
         private static void AutoSpawn()
         {
+            // A component already placed in the scene is kept; only one gizmo object exists.
+            if (_instance != null) return;
+
+            var go = new GameObject(nameof(DeliveryDebugGizmos));
+            DontDestroyOnLoad(go);
+            go.AddComponent<DeliveryDebugGizmos>();
         }
 
         // ── Per-frame expiry + draw ────────────────────────────────────────────────

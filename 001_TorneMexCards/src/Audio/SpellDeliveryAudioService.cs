@@ -36,7 +36,7 @@ namespace TorneMex.Cards.Audio
             // Teardown stops loops immediately without fade, since the service will not outlive
             // this call.
             foreach (FmodLoopHandle handle in _persistentLoops.Values)
-                FmodAudio.StopLooped(handle, allowFadeOut: false);
+                FmodAudio.StopLooped(handle, allowFadeout: false);
 
             _persistentLoops.Clear();
         }
@@ -81,7 +81,7 @@ namespace TorneMex.Cards.Audio
                 return;
 
             // Fades out on normal zone end, unlike the hard stop in Dispose.
-            FmodAudio.StopLooped(handle, allowFadeOut: true);
+            FmodAudio.StopLooped(handle, allowFadeout: true);
         }
     }
 }

@@ -65,7 +65,7 @@ namespace TorneMex.Cards.Spell.Data
             // Falling back to +Z when the aim equals the player position avoids a zero direction;
             // other deliveries return a zero direction.
             bool isAreaDelivery = _config.Delivery == DeliveryType.Line
-                                  || _config.Delivery == DeliveryType.AreaOfEffect;
+                                  || _config.Delivery == DeliveryType.Aoe;
 
             return isAreaDelivery
                 ? (playerPos, math.normalizesafe(aim - playerPos, new float3(0f, 0f, 1f)))
@@ -82,9 +82,8 @@ namespace TorneMex.Cards.Spell.Data
                 // The AreaOfEffect arm and the default arm both return Radius.
                 return _config.Delivery switch
                 {
-                    DeliveryType.Instant    => 1f,
                     DeliveryType.Line       => 1f,
-                    DeliveryType.AreaOfEffect => _config.Radius,
+                    DeliveryType.Aoe => _config.Radius,
                     _ => _config.Radius
                 };
             }
@@ -100,12 +99,12 @@ namespace TorneMex.Cards.Spell.Data
             {
                 // Only Zone deliveries count PersistDuration; an effect with no zone and no
                 // flagged status returns 0.
-                float max = _config.Delivery == DeliveryType.Zone ? _config.PersistDuration : 0f;
+                float max = _config.Delivery == DeliveryType.PersistentAoe ? _config.PersistDuration : 0f;
 
                 // A duration counts only when its status flag is set, so a configured but
                 // unflagged duration is ignored.
-                if ((_config.Statuses & StatusFlags.Burning) != 0 && _config.BurnDuration > max) max = _config.BurnDuration;
-                if ((_config.Statuses & StatusFlags.Slowed)  != 0 && _config.SlowDuration > max) max = _config.SlowDuration;
+                if ((_config.Statuses & StatusFlags.Burn) != 0 && _config.BurnDuration > max) max = _config.BurnDuration;
+                if ((_config.Statuses & StatusFlags.Slow)  != 0 && _config.SlowDuration > max) max = _config.SlowDuration;
                 if ((_config.Statuses & StatusFlags.Oiled)   != 0 && _config.OiledDuration > max) max = _config.OiledDuration;
                 if ((_config.Statuses & StatusFlags.Electrified) != 0 && _config.ElectrifiedDuration > max) max = _config.ElectrifiedDuration;
                 if ((_config.Statuses & StatusFlags.Knockback) != 0 && _config.KnockbackDuration > max) max = _config.KnockbackDuration;

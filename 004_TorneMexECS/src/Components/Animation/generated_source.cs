@@ -587,19 +587,6 @@ namespace TorneMex.ECS.Systems.Effects.Delivery
         public float HalfWidthSq;
     }
 }
-namespace TorneMex.ECS.Systems.Effects.Utils
-{
-    /// <summary>
-    /// Abstracts the entity writes that status code makes, so the same logic can run against
-    /// different write targets.
-    /// </summary>
-    public interface IStatusWriter
-    {
-        void SetEnabled<T>(Entity entity, bool value) where T : unmanaged, IComponentData, IEnableableComponent;
-        void SetComponent<T>(Entity entity, T component) where T : unmanaged, IComponentData;
-        void AppendToBuffer<T>(Entity entity, T element) where T : unmanaged, IBufferElementData;
-    }
-}
 namespace TorneMex.ECS.Systems.Health
 {
     public struct DamageNumberEvent

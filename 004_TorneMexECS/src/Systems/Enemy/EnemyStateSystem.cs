@@ -1,4 +1,3 @@
-using TorneMex.ECS.Components.Combat;
 using TorneMex.ECS.Components.Enemy;
 using TorneMex.ECS.Components.Health;
 using TorneMex.ECS.Components.Movement;

@@ -3,7 +3,6 @@ using Unity.Collections;
 using Unity.Entities;
 using Unity.Mathematics;
 using Unity.Transforms;
-using TorneMex.ECS.Components.Combat;
 using TorneMex.ECS.Components.Enemy;
 using TorneMex.ECS.Components.Movement;
 using TorneMex.ECS.Components.Player;

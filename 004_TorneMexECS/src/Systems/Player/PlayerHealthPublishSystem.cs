@@ -34,11 +34,11 @@ namespace TorneMex.ECS.Systems.Player
                     continue;
 
                 // One event per player per frame, published even when health did not change.
-                eventBus.Publish(new PlayerHealthChangedEvent
+                eventBus.Fire(new PlayerHealthChangedEvent
                 {
-                    CurrentHealth = healthData.CurrentHealth,
-                    MaxHealth = healthData.MaxHealth,
-                    IsAlive = !deadLookup.HasComponent(entity)
+                    CurrentHealth = healthData.Current,
+                    MaxHealth = healthData.Max,
+                    IsAlive = !deadLookup.IsComponentEnabled(entity)
                 });
             }
         }

@@ -1,3 +1,4 @@
+using TorneMex.ECS.Components.Movement;
 using TorneMex.ECS.Components.Player;
 using Unity.Burst;
 using Unity.Burst.Intrinsics;
@@ -10,6 +11,8 @@ namespace TorneMex.ECS.Systems.Player
     /// <summary>
     /// Moves the player entity each frame based on the input direction stored in
     /// <see cref="PlayerInputData"/>. Placed in the input group after input.
+    /// Uses LocalTransform — NOT deprecated Translation.
+    /// Burst-compiled. Zero GC.
     /// </summary>
     [BurstCompile]
     [UpdateInGroup(typeof(ECSInputSystemGroup))]
@@ -36,6 +39,27 @@ namespace TorneMex.ECS.Systems.Player
                 MoveInput = input.Move,
                 DeltaTime = state.WorldUnmanaged.Time.DeltaTime
             }.Schedule(state.Dependency);
+        }
+    }
+
+    /// <summary>Burst IJobEntity — safe to run across multiple worker threads.</summary>
+    [BurstCompile]
+    [WithAll(typeof(PlayerTag))]
+    internal partial struct PlayerMoveJob : IJobEntity
+    {
+        public float2 MoveInput;
+        public float DeltaTime;
+
+        void Execute(ref LocalTransform transform, in MoveSpeedData moveSpeed)
+        {
+            // Y is zeroed so movement stays on the ground plane; normalizesafe returns zero for no
+            // input, so the character stops instead of producing NaN.
+            var dir    = math.normalizesafe(new float3(MoveInput.x, 0f, MoveInput.y));
+            transform.Position += dir * moveSpeed.EffectiveSpeed * DeltaTime;
+            // Rotation is only set while moving, so the character keeps its last facing when input
+            // is released rather than snapping to a default.
+            if (math.lengthsq(dir) > 0.001f)
+                transform.Rotation = quaternion.LookRotationSafe(dir, math.up());
         }
     }
 }

@@ -3,7 +3,6 @@ using Unity.Entities;
 using Unity.Mathematics;
 using Unity.Transforms;
 using UnityEngine;
-using TorneMex.ECS.Components.Combat;
 using TorneMex.ECS.Components.Player;
 
 namespace TorneMex.ECS.Systems.Player

@@ -76,5 +76,19 @@ namespace TorneMex.ECS.Systems.Xp
                 });
             }
         }
+
+        /// <summary>
+        /// The reward entry's XP for this enemy id, or the default when no entry names it.
+        /// </summary>
+        private static int ResolveXpValue(FixedString64Bytes enemyId, DynamicBuffer<XpRewardEntry> entries, int defaultReward)
+        {
+            for (int i = 0; i < entries.Length; i++)
+            {
+                if (entries[i].EnemyId.Equals(enemyId))
+                    return entries[i].XpValue;
+            }
+
+            return defaultReward;
+        }
     }
 }

@@ -1,5 +1,4 @@
 using TorneMex.ECS.Components.Health;
-using TorneMex.ECS.Components.Lifecycle;
 using TorneMex.ECS.Components.Shared;
 using TorneMex.ECS.Components.Status;
 using TorneMex.ECS.Systems.Effects.Utils;

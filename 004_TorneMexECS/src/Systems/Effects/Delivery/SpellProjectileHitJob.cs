@@ -85,7 +85,7 @@ namespace TorneMex.ECS.Systems.Effects.Delivery
             });
 
             // ── Spawn chain projectile children ───────────────────────────────
-            SpawnOnHitChildren(sortKey, children, currentPos, movement.Direction);
+            SpawnOnHitChildren(sortKey, hit.DamageMultiplier, children, currentPos, movement.Direction);
 
             // Destruction is only recorded here and happens at playback, after the effect and
             // child commands recorded above in the same chunk.
@@ -124,6 +124,7 @@ namespace TorneMex.ECS.Systems.Effects.Delivery
 
         private void SpawnOnHitChildren(
             int    sortKey,
+            float  damageMultiplier,
             DynamicBuffer<SpellProjectileChild> children,
             float3 origin,
             float3 projectileDir)
@@ -140,12 +141,12 @@ namespace TorneMex.ECS.Systems.Effects.Delivery
                 {
                     case DeliveryType.Aoe:
                         Ecb.AddComponent<AoeDeliveryRequest>(sortKey, child,
-                            new AoeDeliveryRequest { Origin = origin, Config = childRef });
+                            new AoeDeliveryRequest { Origin = origin, Config = childRef, DamageMultiplier = damageMultiplier });
                         break;
 
                     case DeliveryType.Chain:
                         Ecb.AddComponent<ChainDeliveryRequest>(sortKey, child,
-                            new ChainDeliveryRequest { Origin = origin, Config = childRef });
+                            new ChainDeliveryRequest { Origin = origin, Config = childRef, DamageMultiplier = damageMultiplier });
                         break;
 
                     // A lingering area starts with a full lifetime and a zeroed tick timer, taken
@@ -158,6 +159,7 @@ namespace TorneMex.ECS.Systems.Effects.Delivery
                             TickInterval       = childConfig.TickInterval,
                             TimeSinceLastTick  = 0f,
                             Config             = childRef,
+                            DamageMultiplier   = damageMultiplier,
                         });
                         break;
 
@@ -168,6 +170,7 @@ namespace TorneMex.ECS.Systems.Effects.Delivery
                             {
                                 Origin    = origin,
                                 Direction = projectileDir,
+                                DamageMultiplier = damageMultiplier,
                                 Config    = childRef
                             });
                         break;

@@ -23,22 +23,4 @@ namespace TorneMex.ECS.Systems.Effects.Status
             state.Dependency = job.ScheduleParallel(state.Dependency);
         }
     }
-
-    [BurstCompile]
-    [WithDisabled(typeof(DeadTag))]
-    public partial struct SlowApplyJob : IJobEntity
-    {
-        /// <summary>
-        /// Units with DeadTag disabled only; dead units keep their last value.
-        /// </summary>
-        void Execute(
-            ref SlowState slow,
-            in SpeedModifier baseSpeed)
-        {
-            // Overwritten each frame from the base value, so slows never stack across frames; a
-            // multiplier of 0.5 on 4 gives 2.
-            slow.AppliedSpeedModifier =
-                baseSpeed.Value * slow.Multiplier;
-        }
-    }
 }

@@ -1,0 +1,6 @@
+using Unity.Entities;
+
+namespace TorneMex.ECS.Components.Enemy
+{
+    public struct EnemyTag : IComponentData { }
+}

@@ -1,0 +1,6 @@
+using Unity.Entities;
+
+namespace TorneMex.ECS.Components.Health
+{
+    public struct DeadTag : IComponentData, IEnableableComponent { }
+}

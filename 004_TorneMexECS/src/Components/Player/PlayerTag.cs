@@ -1,0 +1,6 @@
+using Unity.Entities;
+
+namespace TorneMex.ECS.Components.Player
+{
+    public struct PlayerTag : IComponentData { }
+}

@@ -1,0 +1,6 @@
+using Unity.Entities;
+
+namespace TorneMex.ECS.Components.Status
+{
+    public struct ElectrifiedTag : IComponentData, IEnableableComponent { }
+}

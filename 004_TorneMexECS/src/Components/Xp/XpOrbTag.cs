@@ -1,0 +1,6 @@
+using Unity.Entities;
+
+namespace TorneMex.ECS.Components.Xp
+{
+    public struct XpOrbTag : IComponentData { }
+}

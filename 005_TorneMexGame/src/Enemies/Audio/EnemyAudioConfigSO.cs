@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace TorneMex.Game.Enemies.Audio
+{
+    public sealed class EnemyAudioConfigSO : ScriptableObject
+    {
+    }
+}

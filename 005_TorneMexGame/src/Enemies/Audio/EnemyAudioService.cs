@@ -1,0 +1,6 @@
+namespace TorneMex.Game.Enemies.Audio
+{
+    public sealed class EnemyAudioService
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace TorneMex.Game.Milestones.Data
+{
+    public sealed class MilestoneCatalogSO : ScriptableObject
+    {
+    }
+}

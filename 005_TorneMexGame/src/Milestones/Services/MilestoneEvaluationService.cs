@@ -1,0 +1,6 @@
+namespace TorneMex.Game.Milestones.Services
+{
+    public sealed class MilestoneEvaluationService
+    {
+    }
+}

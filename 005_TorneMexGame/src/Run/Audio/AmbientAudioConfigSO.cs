@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace TorneMex.Game.Run.Audio
+{
+    public sealed class AmbientAudioConfigSO : ScriptableObject
+    {
+    }
+}

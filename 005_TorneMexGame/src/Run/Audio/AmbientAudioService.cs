@@ -1,0 +1,6 @@
+namespace TorneMex.Game.Run.Audio
+{
+    public sealed class AmbientAudioService
+    {
+    }
+}

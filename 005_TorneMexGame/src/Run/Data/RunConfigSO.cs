@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace TorneMex.Game.Run.Data
+{
+    public sealed class RunConfigSO : ScriptableObject
+    {
+    }
+}

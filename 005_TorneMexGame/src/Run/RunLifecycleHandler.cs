@@ -1,0 +1,6 @@
+namespace TorneMex.Game.Run
+{
+    public sealed class RunLifecycleHandler
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorneMex.Game.Run.Services
+{
+    public sealed class RunTimerService
+    {
+    }
+}

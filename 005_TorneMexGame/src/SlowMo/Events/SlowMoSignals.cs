@@ -1,0 +1,10 @@
+namespace TorneMex.Game.SlowMo.Events
+{
+    public sealed class SlowMoActivatedSignal
+    {
+    }
+
+    public sealed class SlowMoDeactivatedSignal
+    {
+    }
+}

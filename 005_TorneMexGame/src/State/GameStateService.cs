@@ -1,0 +1,6 @@
+namespace TorneMex.Game.State
+{
+    public sealed class GameStateService
+    {
+    }
+}

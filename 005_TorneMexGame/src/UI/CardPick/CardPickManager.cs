@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace TorneMex.Game.UI.CardPick
+{
+    public sealed class CardPickManager : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace TorneMex.Game.UI.GameOver
+{
+    public sealed class GameOverManager : MonoBehaviour
+    {
+    }
+}

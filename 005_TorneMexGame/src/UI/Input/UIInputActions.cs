@@ -1,0 +1,6 @@
+namespace TorneMex.Game.UI.Input
+{
+    public sealed class UIInputActions
+    {
+    }
+}

@@ -1,0 +1,38 @@
+// Stand-in for UnityEngine.Application: the data folder (a machine setting) and the platform.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13, LinuxEditor = 16
+    }
+
+    public static class Application
+    {
+        private static string s_DataPath;
+
+        // TORNEMEX_DATA if set, else <temp>/TorneMex/data; tests may override it with SetPersistentDataPath.
+        public static string persistentDataPath
+        {
+            get
+            {
+                string path = s_DataPath ?? Environment.GetEnvironmentVariable("TORNEMEX_DATA");
+                if (string.IsNullOrEmpty(path)) path = Path.Combine(Path.GetTempPath(), "TorneMex", "data");
+                Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+
+        // Stand-in API.
+        public static void SetPersistentDataPath(string path) => s_DataPath = path;
+
+        public static bool isEditor => false;
+
+        public static RuntimePlatform platform =>
+            OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer
+            : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer
+            : RuntimePlatform.LinuxPlayer;
+    }
+}
