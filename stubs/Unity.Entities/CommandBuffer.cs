@@ -82,7 +82,6 @@ namespace Unity.Entities
             readonly EntityCommandBuffer _b;
             internal ParallelWriter(EntityCommandBuffer b) { _b = b; }
             public Entity CreateEntity(int sortKey) => _b.CreateEntity();
-            public Entity Instantiate(int sortKey, Entity prefab) => _b.Instantiate(prefab);
             public void DestroyEntity(int sortKey, Entity e) => _b.DestroyEntity(e);
             public void AddComponent<T>(int sortKey, Entity e, T component) where T : struct, IComponentData => _b.AddComponent(e, component);
             public void SetComponent<T>(int sortKey, Entity e, T component) where T : struct, IComponentData => _b.SetComponent(e, component);

@@ -33,8 +33,6 @@ namespace Unity.Entities
         public static ComponentType ReadWrite<T>() => new() { TypeIndex = typeof(T) };
         public static ComponentType ReadOnly<T>() => new() { TypeIndex = typeof(T), AccessModeType = AccessMode.ReadOnly };
         public static implicit operator ComponentType(Type t) => new() { TypeIndex = t };
-        internal bool IsBuffer => typeof(IBufferElementData).IsAssignableFrom(TypeIndex);
-        internal bool IsEnableable => typeof(IEnableableComponent).IsAssignableFrom(TypeIndex);
     }
 
     [Flags]

@@ -6,7 +6,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using Unity.Collections;
 
 namespace Unity.Entities
 {
@@ -121,13 +120,11 @@ namespace Unity.Entities
         }
 
         public void DestroyEntity(Entity entity) => Store.Destroy(entity);
-        public void DestroyEntity(EntityQuery query) { foreach (var e in query.Entities()) Store.Destroy(e); }
 
-        public bool AddComponent<T>(Entity entity) => AddComponent(entity, typeof(T));
-        public bool AddComponent(Entity entity, ComponentType type)
+        public bool AddComponent<T>(Entity entity)
         {
-            bool had = HasComponent(entity, type);
-            Store.Add(entity, type.TypeIndex);
+            bool had = HasComponent<T>(entity);
+            Store.Add(entity, typeof(T));
             return !had;
         }
 
@@ -138,14 +135,11 @@ namespace Unity.Entities
             return !had;
         }
 
-        public void AddComponentObject(Entity entity, object data) => Store.Add(entity, data.GetType(), data);
-        public bool RemoveComponent<T>(Entity entity) => Store.Of(entity).Remove(typeof(T));
         public bool HasComponent<T>(Entity entity) => Store.Find(entity, typeof(T)) != null;
         public bool HasComponent(Entity entity, ComponentType type) => Store.Find(entity, type.TypeIndex) != null;
         public bool HasBuffer<T>(Entity entity) where T : struct, IBufferElementData => HasComponent<T>(entity);
 
         public T GetComponentData<T>(Entity entity) where T : IComponentData => (T)Store.Get(entity, typeof(T)).Value;
-        public T GetComponentObject<T>(Entity entity) where T : class => (T)Store.Get(entity, typeof(T)).Value;
         public void SetComponentData<T>(Entity entity, T data) where T : IComponentData => Store.Get(entity, typeof(T)).Set(data);
 
         public bool IsComponentEnabled<T>(Entity entity) where T : IEnableableComponent => Store.Get(entity, typeof(T)).Enabled;
@@ -157,7 +151,5 @@ namespace Unity.Entities
             => new((List<T>)Store.Add(entity, typeof(T)).Value);
 
         public EntityQuery CreateEntityQuery(params ComponentType[] types) => new(World, new QueryDesc().With(types));
-        public NativeArray<Entity> GetAllEntities(Allocator allocator = Allocator.Temp)
-            => new(Store.Match(new QueryDesc { Options = EntityQueryOptions.IncludePrefab | EntityQueryOptions.IncludeDisabledEntities }).ToArray(), allocator);
     }
 }

@@ -24,8 +24,9 @@ namespace Unity.Entities
         sealed class Plan
         {
             public MethodInfo Execute;
-            public ParameterInfo[] Params;
             public Type[] Types;
+            public int[] Index; // int parameters: 1 chunk index, 2 entity index in chunk, 3 entity index in query
+            public bool[] WriteBack; // ref (not in) unmanaged components, copied back after Execute
             public QueryDesc Desc = new();
         }
 
@@ -35,8 +36,10 @@ namespace Unity.Entities
         static Plan Build(Type job)
         {
             var p = new Plan { Execute = job.GetMethod("Execute", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance) ?? throw new InvalidOperationException($"{job.Name} has no Execute method.") };
-            p.Params = p.Execute.GetParameters();
-            p.Types = p.Params.Select(x => x.ParameterType.IsByRef ? x.ParameterType.GetElementType() : x.ParameterType).ToArray();
+            var ps = p.Execute.GetParameters();
+            p.Types = ps.Select(x => x.ParameterType.IsByRef ? x.ParameterType.GetElementType() : x.ParameterType).ToArray();
+            p.Index = ps.Select(x => x.ParameterType != typeof(int) ? 0 : x.IsDefined(typeof(ChunkIndexInQueryAttribute)) ? 1 : x.IsDefined(typeof(EntityIndexInChunkAttribute)) ? 2 : 3).ToArray();
+            p.WriteBack = ps.Select((x, i) => x.ParameterType.IsByRef && !x.IsIn && p.Types[i].IsValueType && typeof(IComponentData).IsAssignableFrom(p.Types[i])).ToArray();
             var named = new HashSet<Type>();
             foreach (var a in job.GetCustomAttributes<JobQueryAttribute>())
             {
@@ -44,12 +47,8 @@ namespace Unity.Entities
                 (a is WithAllAttribute ? p.Desc.All : a is WithNoneAttribute ? p.Desc.None : a is WithDisabledAttribute ? p.Desc.Disabled
                     : a is WithPresentAttribute ? p.Desc.Present : p.Desc.Any).AddRange(a.Types);
             }
-            for (int i = 0; i < p.Params.Length; i++)
-            {
-                var t = p.Types[i];
-                if (t == typeof(int) || named.Contains(t.IsGenericType ? t.GetGenericArguments()[0] : t)) continue;
+            foreach (var t in p.Types.Where(t => t != typeof(int) && !named.Contains(t.IsGenericType ? t.GetGenericArguments()[0] : t)))
                 Access.Require(p.Desc, t);
-            }
             return p;
         }
 
@@ -59,22 +58,16 @@ namespace Unity.Entities
             var plan = Plans.GetOrAdd(job.GetType(), Build);
             var world = query?.World ?? SystemState.Current.World;
             var entities = world.Store.Match(query?.Desc ?? plan.Desc);
-            var args = new object[plan.Params.Length];
+            var args = new object[plan.Types.Length];
             for (int n = 0; n < entities.Count; n++)
             {
                 var e = entities[n];
                 for (int i = 0; i < args.Length; i++)
-                {
-                    var p = plan.Params[i];
-                    args[i] = plan.Types[i] != typeof(int) ? Access.Make(world, e, plan.Types[i])
-                        : p.IsDefined(typeof(ChunkIndexInQueryAttribute)) ? n / ChunkCapacity
-                        : p.IsDefined(typeof(EntityIndexInChunkAttribute)) ? n % ChunkCapacity : n;
-                }
+                    args[i] = plan.Index[i] switch { 0 => Access.Make(world, e, plan.Types[i]), 1 => n / ChunkCapacity, 2 => n % ChunkCapacity, _ => n };
                 try { plan.Execute.Invoke(job, args); }
                 catch (TargetInvocationException x) { throw x.InnerException ?? x; }
                 for (int i = 0; i < args.Length; i++)
-                    if (plan.Params[i].ParameterType.IsByRef && !plan.Params[i].IsIn && plan.Types[i].IsValueType && typeof(IComponentData).IsAssignableFrom(plan.Types[i]))
-                        world.Store.Get(e, plan.Types[i]).Set(args[i]);
+                    if (plan.WriteBack[i]) world.Store.Get(e, plan.Types[i]).Set(args[i]);
             }
             return default;
         }

@@ -44,7 +44,6 @@ namespace Unity.Entities
         internal List<Entity> Entities() => World.Store.Match(Desc);
         public int CalculateEntityCount() => Entities().Count;
         public bool IsEmpty => Entities().Count == 0;
-        public bool IsEmptyIgnoreFilter => IsEmpty;
         public NativeArray<Entity> ToEntityArray(Allocator allocator) => new(Entities().ToArray(), allocator);
         public NativeArray<T> ToComponentDataArray<T>(Allocator allocator) where T : struct, IComponentData
             => new(Entities().Select(e => (T)World.Store.Get(e, typeof(T)).Value).ToArray(), allocator);
@@ -90,11 +89,8 @@ namespace Unity.Entities
         public EntityQueryBuilder WithAll<T1, T2>() => Add(Desc.All, typeof(T1), typeof(T2));
         public EntityQueryBuilder WithAll<T1, T2, T3>() => Add(Desc.All, typeof(T1), typeof(T2), typeof(T3));
         public EntityQueryBuilder WithAny<T1>() => Add(Desc.Any, typeof(T1));
-        public EntityQueryBuilder WithAny<T1, T2>() => Add(Desc.Any, typeof(T1), typeof(T2));
         public EntityQueryBuilder WithNone<T1>() => Add(Desc.None, typeof(T1));
-        public EntityQueryBuilder WithNone<T1, T2>() => Add(Desc.None, typeof(T1), typeof(T2));
         public EntityQueryBuilder WithDisabled<T1>() => Add(Desc.Disabled, typeof(T1));
-        public EntityQueryBuilder WithDisabled<T1, T2>() => Add(Desc.Disabled, typeof(T1), typeof(T2));
         public EntityQueryBuilder WithPresent<T1>() => Add(Desc.Present, typeof(T1));
         public EntityQueryBuilder WithOptions(EntityQueryOptions options) { Desc.Options = options; return this; }
 

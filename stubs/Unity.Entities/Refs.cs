@@ -9,7 +9,6 @@ namespace Unity.Entities
     {
         readonly object _box;
         internal RefRW(object box) { _box = box; }
-        public bool IsValid => _box != null;
         public ref T ValueRW => ref Unsafe.Unbox<T>(_box);
         public ref readonly T ValueRO => ref Unsafe.Unbox<T>(_box);
     }
@@ -18,7 +17,6 @@ namespace Unity.Entities
     {
         readonly object _box;
         internal RefRO(object box) { _box = box; }
-        public bool IsValid => _box != null;
         public ref readonly T ValueRO => ref Unsafe.Unbox<T>(_box);
     }
 
@@ -42,7 +40,6 @@ namespace Unity.Entities
     {
         readonly List<T> _list;
         internal DynamicBuffer(List<T> list) { _list = list; }
-        public bool IsCreated => _list != null;
         public int Length => _list.Count;
         public bool IsEmpty => _list.Count == 0;
         public T this[int index] { get => _list[index]; set => _list[index] = value; }
@@ -77,12 +74,6 @@ namespace Unity.Entities
         internal BufferLookup(World world) { _world = world; }
         public DynamicBuffer<T> this[Entity entity] => new((List<T>)_world.Store.Get(entity, typeof(T)).Value);
         public bool HasBuffer(Entity entity) => _world.Store.Find(entity, typeof(T)) != null;
-        public bool TryGetBuffer(Entity entity, out DynamicBuffer<T> buffer)
-        {
-            var s = _world.Store.Find(entity, typeof(T));
-            buffer = s != null ? new((List<T>)s.Value) : default;
-            return s != null;
-        }
         public void Update(ref SystemState state) => _world = state.World;
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for Unity.Entities (Unity's ECS): SystemAPI (what Unity's source generators expand), working on the system that
 // the world is creating or updating: time, singletons, component access, lookups and foreach queries.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -10,23 +11,32 @@ namespace Unity.Entities
     /// DynamicBuffer, Entity, or the component itself (the stored box or managed object).</summary>
     internal static class Access
     {
-        const BindingFlags Ctor = BindingFlags.NonPublic | BindingFlags.Instance;
+        static readonly ConcurrentDictionary<Type, Func<Slot, object>> Makers = new();
+        static object Rw<X>(Slot s) where X : struct, IComponentData => new RefRW<X>(s.Value);
+        static object Ro<X>(Slot s) where X : struct, IComponentData => new RefRO<X>(s.Value);
+        static object Buffer<X>(Slot s) where X : struct => new DynamicBuffer<X>((List<X>)s.Value);
+        static object EnabledRw<X>(Slot s) where X : IEnableableComponent => new EnabledRefRW<X>(s);
+        static object EnabledRo<X>(Slot s) where X : IEnableableComponent => new EnabledRefRO<X>(s);
 
-        static Type Wrapper(Type t, out Type arg)
+        /// <summary>The component a value of type t stands for (the wrapped one for RefRW, buffers, enabled refs).</summary>
+        static Type Target(Type t, out string maker)
         {
-            arg = t.IsGenericType ? t.GetGenericArguments()[0] : null;
-            return t.IsGenericType ? t.GetGenericTypeDefinition() : null;
+            var g = t.IsGenericType ? t.GetGenericTypeDefinition() : null;
+            maker = g == typeof(RefRW<>) ? nameof(Rw) : g == typeof(RefRO<>) ? nameof(Ro) : g == typeof(DynamicBuffer<>) ? nameof(Buffer)
+                : g == typeof(EnabledRefRW<>) ? nameof(EnabledRw) : g == typeof(EnabledRefRO<>) ? nameof(EnabledRo) : null;
+            return maker != null ? t.GetGenericArguments()[0] : t;
         }
 
         public static object Make(World w, Entity e, Type t)
         {
             if (t == typeof(Entity)) return e;
-            var g = Wrapper(t, out var x);
-            if (g == typeof(RefRW<>) || g == typeof(RefRO<>) || g == typeof(DynamicBuffer<>))
-                return Activator.CreateInstance(t, Ctor, null, new[] { w.Store.Get(e, x).Value }, null);
-            if (g == typeof(EnabledRefRW<>) || g == typeof(EnabledRefRO<>))
-                return Activator.CreateInstance(t, Ctor, null, new object[] { w.Store.Get(e, x) }, null);
-            return w.Store.Get(e, t).Value;
+            var maker = Makers.GetOrAdd(t, k =>
+            {
+                var x = Target(k, out var name);
+                return name == null ? s => s.Value : (Func<Slot, object>)typeof(Access).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static)
+                    .MakeGenericMethod(x).CreateDelegate(typeof(Func<Slot, object>));
+            });
+            return maker(w.Store.Get(e, Target(t, out _)));
         }
 
         public static T Get<T>(World w, Entity e) => (T)Make(w, e, typeof(T));
@@ -35,9 +45,8 @@ namespace Unity.Entities
         public static void Require(QueryDesc q, Type t)
         {
             if (t == typeof(Entity)) return;
-            var g = Wrapper(t, out var x);
-            if (g == typeof(EnabledRefRW<>) || g == typeof(EnabledRefRO<>)) q.Present.Add(x);
-            else q.All.Add(g == typeof(RefRW<>) || g == typeof(RefRO<>) || g == typeof(DynamicBuffer<>) ? x : t);
+            var x = Target(t, out var maker);
+            (maker is nameof(EnabledRw) or nameof(EnabledRo) ? q.Present : q.All).Add(x);
         }
     }
 
@@ -50,7 +59,7 @@ namespace Unity.Entities
         TSelf Add(List<Type> list, params Type[] types) { list.AddRange(types); return (TSelf)this; }
         public TSelf WithAll<A>() => Add(Desc.All, typeof(A));
         public TSelf WithAll<A, B>() => Add(Desc.All, typeof(A), typeof(B));
-        public TSelf WithAny<A, B>() => Add(Desc.Any, typeof(A), typeof(B));
+        public TSelf WithAny<A>() => Add(Desc.Any, typeof(A));
         public TSelf WithNone<A>() => Add(Desc.None, typeof(A));
         public TSelf WithDisabled<A>() => Add(Desc.Disabled, typeof(A));
         public TSelf WithPresent<A>() => Add(Desc.Present, typeof(A));
@@ -98,25 +107,17 @@ namespace Unity.Entities
         public static RefRW<T> GetSingletonRW<T>() where T : struct, IComponentData => Of<T>().GetSingletonRW<T>();
         public static void SetSingleton<T>(T value) where T : struct, IComponentData => Of<T>().SetSingleton(value);
         public static bool TryGetSingleton<T>(out T value) where T : struct, IComponentData => Of<T>().TryGetSingleton(out value);
-        public static bool HasSingleton<T>() => Of<T>().CalculateEntityCount() == 1;
         public static Entity GetSingletonEntity<T>() => Of<T>().GetSingletonEntity();
         public static bool TryGetSingletonEntity<T>(out Entity entity) => Of<T>().TryGetSingletonEntity<T>(out entity);
         public static DynamicBuffer<T> GetSingletonBuffer<T>(bool isReadOnly = false) where T : struct, IBufferElementData => Of<T>().GetSingletonBuffer<T>();
 
         public static T GetComponent<T>(Entity entity) where T : struct, IComponentData => W.EntityManager.GetComponentData<T>(entity);
-        public static void SetComponent<T>(Entity entity, T value) where T : struct, IComponentData => W.EntityManager.SetComponentData(entity, value);
-        public static bool HasComponent<T>(Entity entity) where T : struct, IComponentData => W.EntityManager.HasComponent<T>(entity);
         public static DynamicBuffer<T> GetBuffer<T>(Entity entity) where T : struct, IBufferElementData => W.EntityManager.GetBuffer<T>(entity);
-        public static bool IsComponentEnabled<T>(Entity entity) where T : struct, IEnableableComponent => W.EntityManager.IsComponentEnabled<T>(entity);
-        public static void SetComponentEnabled<T>(Entity entity, bool value) where T : struct, IEnableableComponent => W.EntityManager.SetComponentEnabled<T>(entity, value);
         public static ComponentLookup<T> GetComponentLookup<T>(bool isReadOnly = false) where T : struct, IComponentData => new(W);
-        public static BufferLookup<T> GetBufferLookup<T>(bool isReadOnly = false) where T : struct, IBufferElementData => new(W);
 
         public static class ManagedAPI
         {
             public static T GetSingleton<T>() where T : class, IComponentData => Of<T>().GetSingleton<T>();
-            public static bool TryGetSingleton<T>(out T value) where T : class, IComponentData => Of<T>().TryGetSingleton(out value);
-            public static T GetComponent<T>(Entity entity) where T : class, IComponentData => W.EntityManager.GetComponentData<T>(entity);
         }
     }
 }

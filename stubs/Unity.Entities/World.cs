@@ -19,7 +19,6 @@ namespace Unity.Entities
         internal readonly World World;
         internal WorldUnmanaged(World world) { World = world; }
         public TimeData Time => World.Time;
-        public EntityManager EntityManager => World.EntityManager;
     }
 
     public sealed class World : IDisposable
@@ -32,7 +31,6 @@ namespace Unity.Entities
         public string Name { get; }
         public bool IsCreated { get; private set; } = true;
         public EntityManager EntityManager => new(this);
-        public WorldUnmanaged Unmanaged => new(this);
         /// <summary>Taken from UnityEngine.Time at the start of each Update.</summary>
         public TimeData Time { get; private set; }
 

@@ -16,9 +16,8 @@ namespace Unity.Physics
 
     public struct MassProperties
     {
-        public float Volume;
         public float AngularExpansionFactor;
-        public static readonly MassProperties UnitSphere = new() { Volume = 4f / 3f * math.PI };
+        public static readonly MassProperties UnitSphere = new();
     }
 
     public struct PhysicsMass : IComponentData
@@ -48,9 +47,7 @@ namespace Unity.Physics
     public struct Material
     {
         public CollisionResponsePolicy CollisionResponse;
-        public float Friction;
-        public float Restitution;
-        public static readonly Material Default = new() { Friction = 0.5f };
+        public static readonly Material Default = new();
     }
 
     public struct SphereGeometry

@@ -21,7 +21,6 @@ namespace UnityEngine.UIElements
     public interface IResolvedStyle
     {
         float opacity { get; }
-        DisplayStyle display { get; }
         Translate translate { get; }
     }
 
@@ -37,7 +36,6 @@ namespace UnityEngine.UIElements
         public StyleTranslate translate { get; set; }
 
         float IResolvedStyle.opacity => opacity.keyword == StyleKeyword.Null ? 1f : opacity.value;
-        DisplayStyle IResolvedStyle.display => display.value;
         Translate IResolvedStyle.translate => translate.value;
     }
 
@@ -97,7 +95,6 @@ namespace UnityEngine.UIElements
     {
         public Length x { get; set; }
         public Length y { get; set; }
-        public float z { get; set; }
-        public Translate(Length x, Length y, float z = 0f) { this.x = x; this.y = y; this.z = z; }
+        public Translate(Length x, Length y) { this.x = x; this.y = y; }
     }
 }

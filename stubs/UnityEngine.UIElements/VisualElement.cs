@@ -107,11 +107,6 @@ namespace UnityEngine.UIElements
 
         public void AddManipulator(Manipulator manipulator) => manipulator.target = this;
 
-        public void RemoveManipulator(Manipulator manipulator)
-        {
-            if (manipulator.target == this) manipulator.target = null;
-        }
-
         internal void SetPanel(IPanel newPanel)
         {
             if (panel == newPanel) return;
@@ -128,7 +123,6 @@ namespace UnityEngine.UIElements
             internal Hierarchy(VisualElement owner) => _owner = owner;
 
             public int childCount => _owner._children.Count;
-            public VisualElement this[int index] => _owner._children[index];
             public void Add(VisualElement child) => Insert(childCount, child);
 
             public void Insert(int index, VisualElement child)
@@ -149,19 +143,10 @@ namespace UnityEngine.UIElements
         }
     }
 
-    public interface IPanel
-    {
-        VisualElement visualTree { get; }
-    }
+    public interface IPanel { }
 
     internal sealed class Panel : IPanel
     {
-        public VisualElement visualTree { get; }
-
-        public Panel(VisualElement root)
-        {
-            visualTree = root;
-            root.SetPanel(this);
-        }
+        public Panel(VisualElement root) => root.SetPanel(this);
     }
 }

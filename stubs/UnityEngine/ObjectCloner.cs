@@ -86,7 +86,7 @@ namespace UnityEngine
                 bool standIn = t.Namespace != null && (t.Namespace.StartsWith("UnityEngine") || t.Namespace == "TMPro");
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized) continue;
+                    if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
                     bool serialized = standIn || ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && IsSerializable(f.FieldType));
                     if (serialized) f.SetValue(to, CloneValue(f.GetValue(from), map));
                 }
@@ -98,8 +98,10 @@ namespace UnityEngine
             if (type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)) return true;
             if (type.IsArray) return IsSerializable(type.GetElementType());
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializable(type.GetGenericArguments()[0]);
-            return type.IsSerializable && !typeof(Delegate).IsAssignableFrom(type);
+            return IsSerializableType(type) && !typeof(Delegate).IsAssignableFrom(type);
         }
+
+        private static bool IsSerializableType(Type type) => (type.Attributes & TypeAttributes.Serializable) != 0;
 
         private static object CloneValue(object value, Dictionary<Object, Object> map)
         {
@@ -118,7 +120,7 @@ namespace UnityEngine
                     return listCopy;
             }
             Type type = value.GetType();
-            if (type.IsPrimitive || type.IsEnum || !type.IsSerializable) return value;
+            if (type.IsPrimitive || type.IsEnum || !IsSerializableType(type)) return value;
             // [Serializable] class or struct: a deep copy of every field.
             object copy = type.IsValueType ? value : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))

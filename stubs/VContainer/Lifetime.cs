@@ -6,8 +6,7 @@ namespace VContainer
     public enum Lifetime
     {
         Transient,
-        Singleton,
-        Scoped
+        Singleton
     }
 
     [AttributeUsage(AttributeTargets.Constructor | AttributeTargets.Method | AttributeTargets.Field | AttributeTargets.Property)]
