@@ -79,7 +79,7 @@ namespace TorneMex.Cards.Spell.Data
         {
             get
             {
-                // The AreaOfEffect arm and the default arm both return Radius.
+                // The Aoe arm and the default arm both return Radius.
                 return _config.Delivery switch
                 {
                     DeliveryType.Line       => 1f,
@@ -97,7 +97,7 @@ namespace TorneMex.Cards.Spell.Data
         {
             get
             {
-                // Only Zone deliveries count PersistDuration; an effect with no zone and no
+                // Only PersistentAoe deliveries count PersistDuration; an effect with no zone and no
                 // flagged status returns 0.
                 float max = _config.Delivery == DeliveryType.PersistentAoe ? _config.PersistDuration : 0f;
 
