@@ -30,9 +30,14 @@ namespace UnityEngine
 
         public static bool isEditor => false;
 
-        public static RuntimePlatform platform =>
-            OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer
+        private static RuntimePlatform? s_Platform;
+
+        // Stand-in API: run as on another platform (null: this machine's player).
+        public static void SetPlatform(RuntimePlatform? platform) => s_Platform = platform;
+
+        public static RuntimePlatform platform => s_Platform ??
+            (OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer
             : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer
-            : RuntimePlatform.LinuxPlayer;
+            : RuntimePlatform.LinuxPlayer);
     }
 }
