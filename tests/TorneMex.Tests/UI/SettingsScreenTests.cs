@@ -19,6 +19,8 @@ namespace TorneMex.Tests.UI
         public SettingsScreenTests()
         {
             FrameRunner.Reset();
+            // Consent lives in PlayerPrefs: a fresh data folder keeps earlier runs' choice out.
+            Application.SetPersistentDataPath(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "tm-ui-" + Guid.NewGuid().ToString("N")));
             RuntimeManager.ResetLog();
             _root = UiKit.NewRoot();
             _sound = new UIAudioService(ScriptableObject.CreateInstance<UIAudioConfigSO>().Set("_click", EventReference.Find(ClickPath)));
