@@ -24,6 +24,7 @@ namespace Unity.Entities
         /// <summary>Writes a value in place, so refs and buffers handed out earlier still see it.</summary>
         public void Set(object v)
         {
+            if (ReferenceEquals(Value, v)) return;
             if (Value is IList list) { list.Clear(); foreach (var x in (IList)v) list.Add(x); }
             else if (Value != null && Value.GetType().IsValueType)
                 Copiers.GetOrAdd(Value.GetType(), t => (Action<object, object>)CopyInfo.MakeGenericMethod(t).CreateDelegate(typeof(Action<object, object>)))(Value, v);
@@ -137,7 +138,6 @@ namespace Unity.Entities
 
         public bool HasComponent<T>(Entity entity) => Store.Find(entity, typeof(T)) != null;
         public bool HasComponent(Entity entity, ComponentType type) => Store.Find(entity, type.TypeIndex) != null;
-        public bool HasBuffer<T>(Entity entity) where T : struct, IBufferElementData => HasComponent<T>(entity);
 
         public T GetComponentData<T>(Entity entity) where T : IComponentData => (T)Store.Get(entity, typeof(T)).Value;
         public void SetComponentData<T>(Entity entity, T data) where T : IComponentData => Store.Get(entity, typeof(T)).Set(data);

@@ -46,8 +46,8 @@ namespace Unity.Entities
         internal SystemState GetExisting(Type t) => Systems.FirstOrDefault(s => s.Type == t);
 
         /// <summary>Creates the systems (and the groups they name), places each in its group, orders every group,
-        /// then calls OnCreate on all of them.</summary>
-        public void CreateSystems(IEnumerable<Type> types)
+        /// then calls OnCreate on all of them (an exception is logged, as Unity does).</summary>
+        internal void CreateSystems(IEnumerable<Type> types)
         {
             var fresh = new List<SystemState>();
             void Create(Type t)
@@ -61,7 +61,8 @@ namespace Unity.Entities
             foreach (var s in fresh.Where(s => !RootGroups.Contains(s.Type)))
                 ((ComponentSystemGroup)GetExisting(GroupOf(s.Type).GroupType).Managed).Children.Add(s);
             foreach (var g in Systems.Select(s => s.Managed).OfType<ComponentSystemGroup>()) g.SortSystems();
-            foreach (var s in fresh) s.Create();
+            foreach (var s in fresh)
+                try { s.Create(); } catch (Exception e) { UnityEngine.Debug.LogException(e); }
         }
 
         internal static UpdateInGroupAttribute GroupOf(Type t)
@@ -88,7 +89,7 @@ namespace Unity.Entities
         }
 
         /// <summary>Every concrete ISystem struct and ComponentSystemBase class in the loaded assemblies.</summary>
-        public static IEnumerable<Type> AllSystemTypes() => LoadedTypes().Where(t => !t.IsAbstract && !t.ContainsGenericParameters && t != typeof(ComponentSystemGroup)
+        internal static IEnumerable<Type> AllSystemTypes() => LoadedTypes().Where(t => !t.IsAbstract && !t.ContainsGenericParameters && t != typeof(ComponentSystemGroup)
             && (t.IsValueType && typeof(ISystem).IsAssignableFrom(t) || t.IsSubclassOf(typeof(ComponentSystemBase))));
 
         internal static IEnumerable<Type> LoadedTypes()

@@ -78,7 +78,8 @@ namespace UnityEngine
         private static readonly HashSet<Type> s_BaseTypes = new()
             { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(ScriptableObject) };
 
-        // Project scripts: Unity's rule. Stand-in components (Renderer, Animator, TextMeshPro...): all their settings.
+        // Project scripts: Unity's rule. Stand-in components (Renderer, Animator, TextMeshPro...): every setting of a
+        // serializable type (runtime caches such as a UI root element are left out).
         private static void CopySerializedFields(object from, object to, Dictionary<Object, Object> map)
         {
             for (Type t = from.GetType(); t != null && !s_BaseTypes.Contains(t); t = t.BaseType)
@@ -86,8 +87,8 @@ namespace UnityEngine
                 bool standIn = t.Namespace != null && (t.Namespace.StartsWith("UnityEngine") || t.Namespace == "TMPro");
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
-                    bool serialized = standIn || ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && IsSerializable(f.FieldType));
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) continue;
+                    bool serialized = (standIn || f.IsPublic || f.IsDefined(typeof(SerializeField))) && IsSerializable(f.FieldType);
                     if (serialized) f.SetValue(to, CloneValue(f.GetValue(from), map));
                 }
             }
@@ -101,7 +102,7 @@ namespace UnityEngine
             return IsSerializableType(type) && !typeof(Delegate).IsAssignableFrom(type);
         }
 
-        private static bool IsSerializableType(Type type) => (type.Attributes & TypeAttributes.Serializable) != 0;
+        private static bool IsSerializableType(Type type) => type.IsDefined(typeof(SerializableAttribute), false);
 
         private static object CloneValue(object value, Dictionary<Object, Object> map)
         {

@@ -213,11 +213,14 @@ namespace UnityEngine
             if (o is MonoBehaviour mb) mb.CancelDestroyToken();
         }
 
-        // Destroys every live object (scene objects and ScriptableObjects) at once.
+        // Destroys every live object (scene objects and ScriptableObjects) at once, newest first, so objects
+        // made by others (pooled instances, bridges) go before the scopes that made them.
         internal static void DestroyAll()
         {
             s_PendingDestroy.Clear();
-            foreach (Object o in s_Live.ToArray())
+            Object[] live = s_Live.ToArray();
+            Array.Reverse(live);
+            foreach (Object o in live)
             {
                 if (o.m_Destroyed) continue;
                 if (o is GameObject go && go.transform.parent == null) DestroyNow(go);
@@ -229,7 +232,9 @@ namespace UnityEngine
 
         internal static void DestroySceneRoots()
         {
-            foreach (Object o in s_Live.ToArray())
+            Object[] live = s_Live.ToArray();
+            Array.Reverse(live);
+            foreach (Object o in live)
                 if (o is GameObject go && !go.m_Destroyed && go.transform.parent == null && !go.m_DontDestroyOnLoad)
                     DestroyNow(go);
         }
