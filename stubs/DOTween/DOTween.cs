@@ -92,7 +92,6 @@ namespace DG.Tweening
         internal static void Add(Tween t) => s_Tweens.Add(t);
         internal static void Remove(Tween t) => s_Tweens.Remove(t);
 
-        public static int ActiveCount => s_Tweens.Count;
 
         public static void Tick()
         {

@@ -15,7 +15,6 @@ namespace Cysharp.Threading.Tasks
         private volatile int m_State; // 0 pending, 1 succeeded, 2 faulted, 3 canceled
 
         public bool IsCompleted => m_State != 0;
-        public bool IsFaultedOrCanceled => m_State >= 2;
 
         protected bool Complete(int state, ExceptionDispatchInfo error)
         {

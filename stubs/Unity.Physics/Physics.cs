@@ -11,7 +11,6 @@ namespace Unity.Physics
     public struct PhysicsVelocity : IComponentData
     {
         public float3 Linear;
-        public float3 Angular;
     }
 
     public struct MassProperties
@@ -22,8 +21,6 @@ namespace Unity.Physics
 
     public struct PhysicsMass : IComponentData
     {
-        public float InverseMass;
-        public float3 InverseInertia;
         public float AngularExpansionFactor;
         /// <summary>A kinematic body: infinite mass and inertia.</summary>
         public static PhysicsMass CreateKinematic(MassProperties massProperties) => new() { AngularExpansionFactor = massProperties.AngularExpansionFactor };

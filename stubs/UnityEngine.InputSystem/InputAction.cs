@@ -54,7 +54,6 @@ namespace UnityEngine.InputSystem
         public T ReadValue<T>() where T : struct =>
             enabled && InputState.Read(ControlPath) is T v ? v : default;
 
-        public bool IsPressed() => enabled && InputState.Magnitude(InputState.Read(ControlPath)) > 0.5f;
 
         // Stand-in API: drive the control this action is bound to.
         public void Press() => InputState.Set(ControlPath, 1f);
@@ -115,7 +114,6 @@ namespace UnityEngine.InputSystem
             public bool canceled => phase == InputActionPhase.Canceled;
 
             public T ReadValue<T>() where T : struct => m_Value is T v ? v : default;
-            public bool ReadValueAsButton() => InputState.Magnitude(m_Value) > 0.5f;
         }
     }
 
@@ -137,9 +135,6 @@ namespace UnityEngine.InputSystem
             if (enabled) action.Enable();
             return action;
         }
-
-        public InputAction FindAction(string actionName) =>
-            m_Actions.Find(a => string.Equals(a.name, actionName, StringComparison.OrdinalIgnoreCase));
 
         public void Enable()
         {

@@ -43,9 +43,6 @@ namespace UnityEngine.InputSystem
         internal static bool PressedThisFrame(string path) =>
             s_Frames.TryGetValue(path, out var f) && f.pressed == Time.frameCount && f.pressed != 0;
 
-        internal static bool ReleasedThisFrame(string path) =>
-            s_Frames.TryGetValue(path, out var f) && f.released == Time.frameCount && f.released != 0;
-
         internal static void Reset()
         {
             s_Values.Clear();

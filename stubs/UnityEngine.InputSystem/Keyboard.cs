@@ -9,9 +9,7 @@ namespace UnityEngine.InputSystem
         private readonly string m_Path;
         internal KeyControl(Key key) { m_Path = "<Keyboard>/" + key; }
 
-        public bool isPressed => InputState.Magnitude(InputState.Read(m_Path)) > 0.5f;
         public bool wasPressedThisFrame => InputState.PressedThisFrame(m_Path);
-        public bool wasReleasedThisFrame => InputState.ReleasedThisFrame(m_Path);
 
         internal void Set(bool down) => InputState.Set(m_Path, down ? 1f : 0f);
     }

@@ -33,7 +33,6 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void Stop(Coroutine co) { if (co != null) co.m_Done = true; }
 
         internal static void StopAll(MonoBehaviour owner)
         {

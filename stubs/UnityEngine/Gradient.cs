@@ -27,12 +27,6 @@ namespace UnityEngine
         public GradientAlphaKey[] alphaKeys { get; set; } =
             { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
-        }
-
         public Color Evaluate(float time)
         {
             Color c = Sample(colorKeys.Length, i => colorKeys[i].time, i => colorKeys[i].color, time);
