@@ -85,11 +85,11 @@ namespace TorneMex.Example
             return asset;
         }
 
-        static T Component<T>(string name, List<GameObject> inactive, params (string field, object value)[] fields) where T : Component
+        static T Component<T>(string name, List<GameObject> into, bool active, params (string field, object value)[] fields) where T : Component
         {
             var go = new GameObject(name);
-            go.SetActive(false);
-            inactive.Add(go);
+            go.SetActive(active);
+            into.Add(go);
             var c = go.AddComponent<T>();
             foreach (var (field, value) in fields) Set(c, field, value);
             return c;
@@ -174,40 +174,32 @@ namespace TorneMex.Example
             var orbPrefab = GameObject.CreatePrefab("XpOrb");
             orbPrefab.AddComponent<XpOrbAuthoring>();
             var authoring = new List<GameObject>();
-            T Authoring<T>(string name, params (string, object)[] fields) where T : Component
-            {
-                var go = new GameObject(name);
-                authoring.Add(go);
-                var c = go.AddComponent<T>();
-                foreach (var (field, value) in fields) Set(c, field, value);
-                return c;
-            }
-            Authoring<PlayerAuthoring>("Player", ("_stats", playerStats));
-            Authoring<GameSingletonAuthoring>("GameSingleton", ("_separationGrid", Asset<EnemySeparationGridConfigSO>("SeparationGrid")));
-            Authoring<EnemyPrefabRegistryAuthoring>("EnemyPrefabRegistry").Entries = new[] { new EnemyPrefabMapping { Definition = s.Grunt, EnemyPrefabGO = enemyPrefab } };
-            Authoring<XpRewardRegistryAuthoring>("XpRewardRegistry", ("_levelingConfig", leveling), ("_orbPrefab", orbPrefab), ("_enemies", new[] { s.Grunt }));
-            Authoring<StatusTintConfigAuthoring>("StatusTintConfig", ("_config", tint));
-            Authoring<ProjectileAuthoring>("EnemyProjectile");
+            Component<PlayerAuthoring>("Player", authoring, true, ("_stats", playerStats));
+            Component<GameSingletonAuthoring>("GameSingleton", authoring, true, ("_separationGrid", Asset<EnemySeparationGridConfigSO>("SeparationGrid")));
+            Component<EnemyPrefabRegistryAuthoring>("EnemyPrefabRegistry", authoring, true).Entries = new[] { new EnemyPrefabMapping { Definition = s.Grunt, EnemyPrefabGO = enemyPrefab } };
+            Component<XpRewardRegistryAuthoring>("XpRewardRegistry", authoring, true, ("_levelingConfig", leveling), ("_orbPrefab", orbPrefab), ("_enemies", new[] { s.Grunt }));
+            Component<StatusTintConfigAuthoring>("StatusTintConfig", authoring, true, ("_config", tint));
+            Component<ProjectileAuthoring>("EnemyProjectile", authoring, true);
             Baking.Bake(s.World, authoring.ToArray());
             // Authoring objects live in the subscene only; at runtime there are just their entities.
             authoring.ForEach(UnityEngine.Object.DestroyImmediate);
 
             // The scene's components, inactive until the scope has been built.
             var scene = new List<GameObject>();
-            var initializer = Component<SpawnSystemInitializer>("SpawnSystem", scene, ("_profile", s.Profile));
-            Component<SpawnRequestBridge>("SpawnRequestBridge", scene, ("_initializer", initializer));
-            Component<DrawManager>("DrawManager", scene);
-            Component<CardVfxPool>("CardVfxPool", scene);
-            Component<AnimationBridge>("AnimationBridge", scene);
-            Component<EnemyEventBroadcastBridge>("EnemyEventBroadcastBridge", scene);
-            Component<EnemySpawnBridge>("EnemySpawnBridge", scene);
-            Component<XpCollectionBridge>("XpCollectionBridge", scene);
-            Component<HUDManager>("HUD", scene);
-            Component<PauseMenuManager>("PauseMenu", scene);
-            Component<CardPickManager>("CardPick", scene);
-            Component<GameOverManager>("GameOver", scene);
+            var initializer = Component<SpawnSystemInitializer>("SpawnSystem", scene, false, ("_profile", s.Profile));
+            Component<SpawnRequestBridge>("SpawnRequestBridge", scene, false, ("_initializer", initializer));
+            Component<DrawManager>("DrawManager", scene, false);
+            Component<CardVfxPool>("CardVfxPool", scene, false);
+            Component<AnimationBridge>("AnimationBridge", scene, false);
+            Component<EnemyEventBroadcastBridge>("EnemyEventBroadcastBridge", scene, false);
+            Component<EnemySpawnBridge>("EnemySpawnBridge", scene, false);
+            Component<XpCollectionBridge>("XpCollectionBridge", scene, false);
+            Component<HUDManager>("HUD", scene, false);
+            Component<PauseMenuManager>("PauseMenu", scene, false);
+            Component<CardPickManager>("CardPick", scene, false);
+            Component<GameOverManager>("GameOver", scene, false);
 
-            s.Scope = Component<GameLifetimeScope>("GameLifetimeScope", scene,
+            s.Scope = Component<GameLifetimeScope>("GameLifetimeScope", scene, false,
                 ("_enemyDefinitions", new List<EnemyDefinitionSO> { s.Grunt }),
                 ("_levelingConfig", leveling),
                 ("_milestoneCatalog", Asset<MilestoneCatalogSO>("Milestones")),

@@ -12,7 +12,7 @@ namespace TorneMex.Tests.Core
     /// <summary>Fresh frame loop and a temp data folder (saves, PlayerPrefs) per test; restored after.</summary>
     public abstract class CoreTest : IDisposable
     {
-        protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "tornemex-core-" + Guid.NewGuid().ToString("N"));
+        protected readonly string DataDir = Game.GameKit.NewDataFolder();
 
         protected CoreTest()
         {

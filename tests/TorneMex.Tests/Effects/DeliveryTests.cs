@@ -85,11 +85,11 @@ namespace TorneMex.Tests.Effects
             _s.Step(7, 0.25f);
             // Ticks at 0.5 s and 1 s have landed (a tick's damage is drained two frames later).
             Assert.Equal(6, _s.Hp(enemy));
-            Assert.Empty(_s.Buffer<PendingPersistentAoeEnded>(_s.Singleton).All());
+            Assert.Empty(_s.Items<PendingPersistentAoeEnded>(_s.Singleton));
 
             _s.Step(1, 0.25f);
             Assert.False(_s.Em.Exists(entity));
-            Assert.Equal(entity, Assert.Single(_s.Buffer<PendingPersistentAoeEnded>(_s.Singleton).All()).Zone);
+            Assert.Equal(entity, Assert.Single(_s.Items<PendingPersistentAoeEnded>(_s.Singleton)).Zone);
             // The tick of the zone's last frame still lands.
             _s.Step(4, 0.25f);
             Assert.Equal(2, _s.Hp(enemy));

@@ -42,21 +42,6 @@ namespace TorneMex.Tests.Effects
             return e;
         }
 
-        public static T[] All<T>(this DynamicBuffer<T> buffer) where T : struct
-        {
-            var items = new T[buffer.Length];
-            for (int i = 0; i < items.Length; i++) items[i] = buffer[i];
-            return items;
-        }
-
-        public static Entity[] With<T>(this EcsScene s)
-        {
-            var found = s.Em.CreateEntityQuery(typeof(T)).ToEntityArray(Unity.Collections.Allocator.Temp);
-            var items = new Entity[found.Length];
-            for (int i = 0; i < items.Length; i++) items[i] = found[i];
-            return items;
-        }
-
         public static float Hp(this EcsScene s, Entity e) => s.Get<HealthData>(e).Current;
         public static bool On<T>(this EcsScene s, Entity e) where T : struct, IEnableableComponent => s.Em.IsComponentEnabled<T>(e);
     }

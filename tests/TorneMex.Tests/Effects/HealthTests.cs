@@ -43,7 +43,7 @@ namespace TorneMex.Tests.Effects
 
             Assert.Equal(3, _s.Hp(enemy));
             Assert.Equal(95, _s.Hp(_s.Player));
-            Assert.Empty(_s.Buffer<PendingDamage>(enemy).All());
+            Assert.Empty(_s.Items<PendingDamage>(enemy));
             Assert.False(_s.Dead(enemy));
             DamageNumberEvent number = Assert.Single(Numbers());
             Assert.Equal((7f, new float3(8, 0, 0)), (number.Amount, number.Position));
@@ -76,7 +76,7 @@ namespace TorneMex.Tests.Effects
             Hurt(_s.Player, 100);
             _s.Step();
 
-            PendingEnemyDeathEvent death = Assert.Single(_s.Buffer<PendingEnemyDeathEvent>(_s.Singleton).All());
+            PendingEnemyDeathEvent death = Assert.Single(_s.Items<PendingEnemyDeathEvent>(_s.Singleton));
             Assert.Equal((new float3(8, 0, 0), EcsScene.EnemyId), (death.Position, death.EnemyId.ToString()));
             Assert.False(_s.Em.Exists(dying));
             Assert.True(_s.Em.Exists(living));
@@ -125,8 +125,8 @@ namespace TorneMex.Tests.Effects
 
             Assert.Equal((3f, true), (_s.Hp(witness), _s.On<SlowedTag>(witness)));
             Assert.Equal(100, _s.Hp(_s.Player));
-            Assert.Equal(new[] { 5f }, System.Array.ConvertAll(_s.Buffer<PendingDamage>(_s.Player).All(), d => d.Amount));
-            Assert.Single(_s.Buffer<PendingHeal>(_s.Player).All());
+            Assert.Equal(new[] { 5f }, System.Array.ConvertAll(_s.Items<PendingDamage>(_s.Player), d => d.Amount));
+            Assert.Single(_s.Items<PendingHeal>(_s.Player));
             Assert.Equal(1f, _s.Get<BurnState>(_s.Player).RemainingDuration);
             Assert.False(_s.On<SlowedTag>(_s.Player));
         }

@@ -50,12 +50,12 @@ namespace TorneMex.Tests.Effects
             Assert.Equal(EcsScene.EnemyXp, _s.Get<XpOrbValue>(orb).Value);
             _s.Step(3);
             Assert.Single(Orbs());
-            Assert.Empty(_s.Buffer<PendingXpCollection>(_s.Singleton).All());
+            Assert.Empty(_s.Items<PendingXpCollection>(_s.Singleton));
 
             _s.SetPos(_s.Player, at);
             _s.Step();
             Assert.Empty(Orbs());
-            Assert.Equal(new[] { EcsScene.EnemyXp }, _s.Buffer<PendingXpCollection>(_s.Singleton).All().Select(x => x.Amount));
+            Assert.Equal(new[] { EcsScene.EnemyXp }, _s.Items<PendingXpCollection>(_s.Singleton).Select(x => x.Amount));
             Assert.Single(died);
         }
 
@@ -91,7 +91,7 @@ namespace TorneMex.Tests.Effects
             Assert.Equal(2f - EcsScene.MagnetSpeed * 0.05f, _s.Pos(near).x, 4);
             Assert.Equal(new float3(0, 0, 5), _s.Pos(far));
             Assert.False(_s.Em.Exists(under));
-            Assert.Equal(new[] { 6 }, _s.Buffer<PendingXpCollection>(_s.Singleton).All().Select(x => x.Amount));
+            Assert.Equal(new[] { 6 }, _s.Items<PendingXpCollection>(_s.Singleton).Select(x => x.Amount));
         }
     }
 }

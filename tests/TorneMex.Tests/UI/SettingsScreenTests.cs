@@ -20,7 +20,7 @@ namespace TorneMex.Tests.UI
         {
             FrameRunner.Reset();
             // Consent lives in PlayerPrefs: a fresh data folder keeps earlier runs' choice out.
-            Application.SetPersistentDataPath(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "tm-ui-" + Guid.NewGuid().ToString("N")));
+            Application.SetPersistentDataPath(Game.GameKit.NewDataFolder());
             RuntimeManager.ResetLog();
             _root = UiKit.NewRoot();
             _sound = new UIAudioService(ScriptableObject.CreateInstance<UIAudioConfigSO>().Set("_click", EventReference.Find(ClickPath)));
