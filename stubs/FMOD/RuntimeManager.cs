@@ -41,27 +41,26 @@ namespace FMODUnity
 
         internal static void RememberPath(FMOD.GUID guid, string path) => _paths[guid] = path;
 
-        public static void PlayOneShot(EventReference eventReference, Vector3 position = default)
-        {
-            var e = Record(eventReference);
-            e.OneShot = true;
-            e.Position = position;
-            e.Started = true;
-            e.Released = true;
-        }
+        public static void PlayOneShot(EventReference eventReference, Vector3 position = default) => RecordOneShot(eventReference, position);
 
         public static void PlayOneShotAttached(EventReference eventReference, GameObject gameObject)
         {
             if (gameObject == null) throw new ArgumentNullException(nameof(gameObject));
-            var e = Record(eventReference);
-            e.OneShot = true;
-            e.AttachedTo = gameObject;
-            e.Position = gameObject.transform.position;
-            e.Started = true;
-            e.Released = true;
+            RecordOneShot(eventReference, gameObject.transform.position).AttachedTo = gameObject;
         }
 
         public static EventInstance CreateInstance(EventReference eventReference) => new(Record(eventReference));
+
+        // A one-shot starts at once and frees itself when done.
+        private static PlayedEvent RecordOneShot(EventReference reference, Vector3 position)
+        {
+            var e = Record(reference);
+            e.OneShot = true;
+            e.Position = position;
+            e.Started = true;
+            e.Released = true;
+            return e;
+        }
 
         private static PlayedEvent Record(EventReference reference)
         {

@@ -3,14 +3,13 @@ using System;
 
 namespace Unity.Entities
 {
-    public struct Entity : IEquatable<Entity>, IComparable<Entity>
+    public struct Entity : IEquatable<Entity>
     {
         public int Index, Version;
         public static readonly Entity Null = default;
         public bool Equals(Entity o) => Index == o.Index && Version == o.Version;
         public override bool Equals(object o) => o is Entity e && Equals(e);
         public override int GetHashCode() => Index * 397 ^ Version;
-        public int CompareTo(Entity o) => Index != o.Index ? Index.CompareTo(o.Index) : Version.CompareTo(o.Version);
         public static bool operator ==(Entity a, Entity b) => a.Equals(b);
         public static bool operator !=(Entity a, Entity b) => !a.Equals(b);
         public override string ToString() => this == Null ? "Entity.Null" : $"Entity({Index}:{Version})";
@@ -22,16 +21,12 @@ namespace Unity.Entities
 
     /// <summary>Marks an entity as a prefab: queries skip it unless they ask for prefabs.</summary>
     public struct Prefab : IComponentData { }
-    /// <summary>Marks an entity as disabled: queries skip it unless they ask for disabled entities.</summary>
-    public struct Disabled : IComponentData { }
 
     public struct ComponentType
     {
-        public enum AccessMode { ReadWrite, ReadOnly, Exclude }
         public Type TypeIndex;
-        public AccessMode AccessModeType;
         public static ComponentType ReadWrite<T>() => new() { TypeIndex = typeof(T) };
-        public static ComponentType ReadOnly<T>() => new() { TypeIndex = typeof(T), AccessModeType = AccessMode.ReadOnly };
+        public static ComponentType ReadOnly<T>() => new() { TypeIndex = typeof(T) };
         public static implicit operator ComponentType(Type t) => new() { TypeIndex = t };
     }
 
@@ -71,14 +66,9 @@ namespace Unity.Entities
         public Type[] Types { get; }
     }
     [AttributeUsage(AttributeTargets.Struct, AllowMultiple = true)] public sealed class WithAllAttribute : JobQueryAttribute { public WithAllAttribute(params Type[] types) : base(types) { } }
-    [AttributeUsage(AttributeTargets.Struct, AllowMultiple = true)] public sealed class WithNoneAttribute : JobQueryAttribute { public WithNoneAttribute(params Type[] types) : base(types) { } }
     [AttributeUsage(AttributeTargets.Struct, AllowMultiple = true)] public sealed class WithDisabledAttribute : JobQueryAttribute { public WithDisabledAttribute(params Type[] types) : base(types) { } }
-    [AttributeUsage(AttributeTargets.Struct, AllowMultiple = true)] public sealed class WithPresentAttribute : JobQueryAttribute { public WithPresentAttribute(params Type[] types) : base(types) { } }
-    [AttributeUsage(AttributeTargets.Struct, AllowMultiple = true)] public sealed class WithAnyAttribute : JobQueryAttribute { public WithAnyAttribute(params Type[] types) : base(types) { } }
 
     [AttributeUsage(AttributeTargets.Parameter)] public sealed class ChunkIndexInQueryAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Parameter)] public sealed class EntityIndexInQueryAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Parameter)] public sealed class EntityIndexInChunkAttribute : Attribute { }
 
     /// <summary>Elements kept inside the chunk in Unity; storage here is always a managed list.</summary>
     [AttributeUsage(AttributeTargets.Struct)]

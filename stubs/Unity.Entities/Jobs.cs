@@ -1,4 +1,4 @@
-// Stand-in for Unity.Entities (Unity's ECS): IJobEntity (Schedule/ScheduleParallel/Run read the job's Execute parameters
+// Stand-in for Unity.Entities (Unity's ECS): IJobEntity (Schedule/ScheduleParallel read the job's Execute parameters
 // and query attributes, as Unity's source generator does) and IJobChunk over chunks of up to 128 entities with enabled masks.
 // Jobs run at once, in entity order, and hand back a completed handle.
 using System;
@@ -25,7 +25,7 @@ namespace Unity.Entities
         {
             public MethodInfo Execute;
             public Type[] Types;
-            public int[] Index; // int parameters: 1 chunk index, 2 entity index in chunk, 3 entity index in query
+            public bool[] ChunkIndex; // [ChunkIndexInQuery] int parameters
             public bool[] WriteBack; // ref (not in) unmanaged components, copied back after Execute
             public QueryDesc Desc = new();
         }
@@ -38,16 +38,15 @@ namespace Unity.Entities
             var p = new Plan { Execute = job.GetMethod("Execute", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance) ?? throw new InvalidOperationException($"{job.Name} has no Execute method.") };
             var ps = p.Execute.GetParameters();
             p.Types = ps.Select(x => x.ParameterType.IsByRef ? x.ParameterType.GetElementType() : x.ParameterType).ToArray();
-            p.Index = ps.Select(x => x.ParameterType != typeof(int) ? 0 : x.IsDefined(typeof(ChunkIndexInQueryAttribute)) ? 1 : x.IsDefined(typeof(EntityIndexInChunkAttribute)) ? 2 : 3).ToArray();
+            p.ChunkIndex = ps.Select(x => x.IsDefined(typeof(ChunkIndexInQueryAttribute))).ToArray();
             p.WriteBack = ps.Select((x, i) => x.ParameterType.IsByRef && !x.IsIn && p.Types[i].IsValueType && typeof(IComponentData).IsAssignableFrom(p.Types[i])).ToArray();
             var named = new HashSet<Type>();
             foreach (var a in job.GetCustomAttributes<JobQueryAttribute>())
             {
                 named.UnionWith(a.Types);
-                (a is WithAllAttribute ? p.Desc.All : a is WithNoneAttribute ? p.Desc.None : a is WithDisabledAttribute ? p.Desc.Disabled
-                    : a is WithPresentAttribute ? p.Desc.Present : p.Desc.Any).AddRange(a.Types);
+                (a is WithDisabledAttribute ? p.Desc.Disabled : p.Desc.All).AddRange(a.Types);
             }
-            foreach (var t in p.Types.Where(t => t != typeof(int) && !named.Contains(t.IsGenericType ? t.GetGenericArguments()[0] : t)))
+            foreach (var t in p.Types.Where((t, i) => !p.ChunkIndex[i] && !named.Contains(t.IsGenericType ? t.GetGenericArguments()[0] : t)))
                 Access.Require(p.Desc, t);
             return p;
         }
@@ -63,7 +62,7 @@ namespace Unity.Entities
             {
                 var e = entities[n];
                 for (int i = 0; i < args.Length; i++)
-                    args[i] = plan.Index[i] switch { 0 => Access.Make(world, e, plan.Types[i]), 1 => n / ChunkCapacity, 2 => n % ChunkCapacity, _ => n };
+                    args[i] = plan.ChunkIndex[i] ? n / ChunkCapacity : Access.Make(world, e, plan.Types[i]);
                 try { plan.Execute.Invoke(job, args); }
                 catch (TargetInvocationException x) { throw x.InnerException ?? x; }
                 for (int i = 0; i < args.Length; i++)
@@ -76,8 +75,6 @@ namespace Unity.Entities
         public static JobHandle Schedule<T>(this T job, EntityQuery query, JobHandle dependsOn = default) where T : struct, IJobEntity => RunJob(job, query, dependsOn);
         public static JobHandle ScheduleParallel<T>(this T job, JobHandle dependsOn = default) where T : struct, IJobEntity => RunJob(job, null, dependsOn);
         public static JobHandle ScheduleParallel<T>(this T job, EntityQuery query, JobHandle dependsOn = default) where T : struct, IJobEntity => RunJob(job, query, dependsOn);
-        public static void Run<T>(this T job) where T : struct, IJobEntity => RunJob(job, null, default);
-        public static void Run<T>(this T job, EntityQuery query) where T : struct, IJobEntity => RunJob(job, query, default);
     }
 
     public static class JobChunkExtensions
@@ -100,7 +97,6 @@ namespace Unity.Entities
         }
 
         public static JobHandle Schedule<T>(this T job, EntityQuery query, JobHandle dependsOn = default) where T : struct, IJobChunk => ScheduleParallel(job, query, dependsOn);
-        public static void Run<T>(this T job, EntityQuery query) where T : struct, IJobChunk => ScheduleParallel(job, query);
     }
 
     public struct ComponentTypeHandle<T> where T : struct, IComponentData

@@ -1,4 +1,4 @@
-// Stand-in for Unity.Entities (Unity's ECS): entity queries (WithAll/WithAny/WithNone/WithDisabled/WithPresent, options),
+// Stand-in for Unity.Entities (Unity's ECS): entity queries (WithAll/WithDisabled/WithPresent, options),
 // their builder, and singleton access through a query.
 using System;
 using System.Collections.Generic;
@@ -9,29 +9,27 @@ namespace Unity.Entities
 {
     internal sealed class QueryDesc
     {
-        public readonly List<Type> All = new(), Any = new(), None = new(), Disabled = new(), Present = new();
+        public readonly List<Type> All = new(), Disabled = new(), Present = new();
         public EntityQueryOptions Options;
 
         public QueryDesc With(IEnumerable<ComponentType> types)
         {
-            foreach (var t in types) (t.AccessModeType == ComponentType.AccessMode.Exclude ? None : All).Add(t.TypeIndex);
+            All.AddRange(types.Select(t => t.TypeIndex));
             return this;
         }
 
         bool Has(EntityQueryOptions o) => (Options & o) != 0;
 
-        /// <summary>WithAll/WithAny need the component enabled, WithDisabled needs it disabled, WithPresent just present,
-        /// WithNone fails on an enabled one. Prefab and Disabled entities only match when asked for.</summary>
+        /// <summary>WithAll needs the component enabled, WithDisabled needs it disabled, WithPresent just present.
+        /// Prefab entities only match when asked for.</summary>
         public bool Matches(Dictionary<Type, Slot> d)
         {
             if (!Has(EntityQueryOptions.IncludePrefab) && d.ContainsKey(typeof(Prefab)) && !All.Contains(typeof(Prefab))) return false;
-            if (!Has(EntityQueryOptions.IncludeDisabledEntities) && d.ContainsKey(typeof(Disabled)) && !All.Contains(typeof(Disabled))) return false;
             bool ignore = Has(EntityQueryOptions.IgnoreComponentEnabledState);
             foreach (var t in All) if (!d.TryGetValue(t, out var s) || !(s.Enabled || ignore)) return false;
             foreach (var t in Disabled) if (!d.TryGetValue(t, out var s) || s.Enabled && !ignore) return false;
             foreach (var t in Present) if (!d.ContainsKey(t)) return false;
-            foreach (var t in None) if (d.TryGetValue(t, out var s) && s.Enabled) return false;
-            return Any.Count == 0 || Any.Any(t => d.TryGetValue(t, out var s) && (s.Enabled || ignore));
+            return true;
         }
     }
 
@@ -88,10 +86,7 @@ namespace Unity.Entities
         public EntityQueryBuilder WithAll<T1>() => Add(Desc.All, typeof(T1));
         public EntityQueryBuilder WithAll<T1, T2>() => Add(Desc.All, typeof(T1), typeof(T2));
         public EntityQueryBuilder WithAll<T1, T2, T3>() => Add(Desc.All, typeof(T1), typeof(T2), typeof(T3));
-        public EntityQueryBuilder WithAny<T1>() => Add(Desc.Any, typeof(T1));
-        public EntityQueryBuilder WithNone<T1>() => Add(Desc.None, typeof(T1));
         public EntityQueryBuilder WithDisabled<T1>() => Add(Desc.Disabled, typeof(T1));
-        public EntityQueryBuilder WithPresent<T1>() => Add(Desc.Present, typeof(T1));
         public EntityQueryBuilder WithOptions(EntityQueryOptions options) { Desc.Options = options; return this; }
 
         public EntityQuery Build(ref SystemState state) => new(state.World, Desc);

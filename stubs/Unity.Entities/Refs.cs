@@ -28,13 +28,6 @@ namespace Unity.Entities
         public bool ValueRW { get => _slot.Enabled; set => _slot.Enabled = value; }
     }
 
-    public readonly struct EnabledRefRO<T> where T : IEnableableComponent
-    {
-        readonly Slot _slot;
-        internal EnabledRefRO(Slot slot) { _slot = slot; }
-        public bool ValueRO => _slot.Enabled;
-    }
-
     /// <summary>A view of an entity's buffer: changes go straight to the stored list.</summary>
     public readonly struct DynamicBuffer<T> where T : struct
     {

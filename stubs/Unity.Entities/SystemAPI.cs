@@ -7,36 +7,36 @@ using System.Reflection;
 
 namespace Unity.Entities
 {
-    /// <summary>Turns an element/parameter type into the value for one entity: RefRW/RefRO, EnabledRefRW/RO,
+    /// <summary>Turns an element/parameter type into the value for one entity: RefRW/RefRO, EnabledRefRW,
     /// DynamicBuffer, Entity, or the component itself (the stored box or managed object).</summary>
     internal static class Access
     {
-        static readonly ConcurrentDictionary<Type, Func<Slot, object>> Makers = new();
+        static readonly ConcurrentDictionary<Type, (Type component, Func<Slot, object> make)> Makers = new();
         static object Rw<X>(Slot s) where X : struct, IComponentData => new RefRW<X>(s.Value);
         static object Ro<X>(Slot s) where X : struct, IComponentData => new RefRO<X>(s.Value);
         static object Buffer<X>(Slot s) where X : struct => new DynamicBuffer<X>((List<X>)s.Value);
         static object EnabledRw<X>(Slot s) where X : IEnableableComponent => new EnabledRefRW<X>(s);
-        static object EnabledRo<X>(Slot s) where X : IEnableableComponent => new EnabledRefRO<X>(s);
 
         /// <summary>The component a value of type t stands for (the wrapped one for RefRW, buffers, enabled refs).</summary>
         static Type Target(Type t, out string maker)
         {
             var g = t.IsGenericType ? t.GetGenericTypeDefinition() : null;
             maker = g == typeof(RefRW<>) ? nameof(Rw) : g == typeof(RefRO<>) ? nameof(Ro) : g == typeof(DynamicBuffer<>) ? nameof(Buffer)
-                : g == typeof(EnabledRefRW<>) ? nameof(EnabledRw) : g == typeof(EnabledRefRO<>) ? nameof(EnabledRo) : null;
+                : g == typeof(EnabledRefRW<>) ? nameof(EnabledRw) : null;
             return maker != null ? t.GetGenericArguments()[0] : t;
         }
 
+        /// <summary>Called per entity and parameter: the component type and the maker are cached per type.</summary>
         public static object Make(World w, Entity e, Type t)
         {
             if (t == typeof(Entity)) return e;
-            var maker = Makers.GetOrAdd(t, k =>
+            var (component, make) = Makers.GetOrAdd(t, k =>
             {
                 var x = Target(k, out var name);
-                return name == null ? s => s.Value : (Func<Slot, object>)typeof(Access).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static)
-                    .MakeGenericMethod(x).CreateDelegate(typeof(Func<Slot, object>));
+                return (x, name == null ? s => s.Value : (Func<Slot, object>)typeof(Access).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static)
+                    .MakeGenericMethod(x).CreateDelegate(typeof(Func<Slot, object>)));
             });
-            return maker(w.Store.Get(e, Target(t, out _)));
+            return make(w.Store.Get(e, component));
         }
 
         public static T Get<T>(World w, Entity e) => (T)Make(w, e, typeof(T));
@@ -46,7 +46,7 @@ namespace Unity.Entities
         {
             if (t == typeof(Entity)) return;
             var x = Target(t, out var maker);
-            (maker is nameof(EnabledRw) or nameof(EnabledRo) ? q.Present : q.All).Add(x);
+            (maker == nameof(EnabledRw) ? q.Present : q.All).Add(x);
         }
     }
 
@@ -59,10 +59,7 @@ namespace Unity.Entities
         TSelf Add(List<Type> list, params Type[] types) { list.AddRange(types); return (TSelf)this; }
         public TSelf WithAll<A>() => Add(Desc.All, typeof(A));
         public TSelf WithAll<A, B>() => Add(Desc.All, typeof(A), typeof(B));
-        public TSelf WithAny<A>() => Add(Desc.Any, typeof(A));
-        public TSelf WithNone<A>() => Add(Desc.None, typeof(A));
         public TSelf WithDisabled<A>() => Add(Desc.Disabled, typeof(A));
-        public TSelf WithPresent<A>() => Add(Desc.Present, typeof(A));
         public TSelf WithOptions(EntityQueryOptions options) { Desc.Options = options; return (TSelf)this; }
 
         public IEnumerator<TItem> GetEnumerator()

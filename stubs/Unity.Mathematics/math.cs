@@ -52,8 +52,6 @@ namespace Unity.Mathematics
             return v + t * q.value.w + cross(u, t);
         }
 
-        public static float3 mul(quaternion q, float3 v) => rotate(q, v);
-
         /// <summary>A well-mixed 32-bit hash of both components.</summary>
         public static uint hash(int2 v)
         {

@@ -15,15 +15,13 @@ namespace Unity.Physics
 
     public struct MassProperties
     {
-        public float AngularExpansionFactor;
         public static readonly MassProperties UnitSphere = new();
     }
 
     public struct PhysicsMass : IComponentData
     {
-        public float AngularExpansionFactor;
         /// <summary>A kinematic body: infinite mass and inertia.</summary>
-        public static PhysicsMass CreateKinematic(MassProperties massProperties) => new() { AngularExpansionFactor = massProperties.AngularExpansionFactor };
+        public static PhysicsMass CreateKinematic(MassProperties massProperties) => new();
     }
 
     public struct CollisionFilter

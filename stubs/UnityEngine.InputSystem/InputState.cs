@@ -7,7 +7,7 @@ namespace UnityEngine.InputSystem
     internal static class InputState
     {
         private static readonly Dictionary<string, object> s_Values = new();
-        private static readonly Dictionary<string, (int pressed, int released)> s_Frames = new();
+        private static readonly Dictionary<string, int> s_PressedFrame = new();
         private static readonly List<InputAction> s_Actions = new();
 
         internal static void Register(InputAction action) { lock (s_Actions) s_Actions.Add(action); }
@@ -29,11 +29,7 @@ namespace UnityEngine.InputSystem
         {
             object old = Read(path);
             s_Values[path] = value;
-            bool was = Magnitude(old) > 0.5f, now = Magnitude(value) > 0.5f;
-            s_Frames.TryGetValue(path, out var frames);
-            if (!was && now) frames.pressed = CurrentFrame;
-            if (was && !now) frames.released = CurrentFrame;
-            s_Frames[path] = frames;
+            if (Magnitude(old) <= 0.5f && Magnitude(value) > 0.5f) s_PressedFrame[path] = CurrentFrame;
             InputAction[] actions;
             lock (s_Actions) actions = s_Actions.ToArray();
             foreach (InputAction a in actions)
@@ -41,12 +37,12 @@ namespace UnityEngine.InputSystem
         }
 
         internal static bool PressedThisFrame(string path) =>
-            s_Frames.TryGetValue(path, out var f) && f.pressed == Time.frameCount && f.pressed != 0;
+            s_PressedFrame.TryGetValue(path, out int frame) && frame == Time.frameCount;
 
         internal static void Reset()
         {
             s_Values.Clear();
-            s_Frames.Clear();
+            s_PressedFrame.Clear();
             lock (s_Actions) s_Actions.Clear();
         }
     }

@@ -1,23 +1,10 @@
 // Stand-in for UnityEngine.UIElements.UIDocument: a component whose root element is a panel's visual tree, so
-// everything added under it is attached; the visualTreeAsset, if set, is cloned into the root.
+// everything added under it is attached.
 namespace UnityEngine.UIElements
 {
     public class UIDocument : MonoBehaviour
     {
         private VisualElement _root;
-        private VisualTreeAsset _asset;
-
-        public VisualTreeAsset visualTreeAsset
-        {
-            get => _asset;
-            set
-            {
-                _asset = value;
-                if (_root == null) return;
-                _root.Clear();
-                value?.CloneTree(_root);
-            }
-        }
 
         public VisualElement rootVisualElement
         {
@@ -26,7 +13,6 @@ namespace UnityEngine.UIElements
                 if (_root != null) return _root;
                 _root = new TemplateContainer { name = name + "-container" };
                 new Panel(_root);
-                _asset?.CloneTree(_root);
                 return _root;
             }
         }

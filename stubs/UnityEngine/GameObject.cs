@@ -120,7 +120,7 @@ namespace UnityEngine
             }
             foreach (Transform child in transform.m_Children)
                 if (child.gameObject.Collect(type, includeInactive, into, firstOnly) && firstOnly) return true;
-            return into.Count > 0 && firstOnly;
+            return false;
         }
     }
 }

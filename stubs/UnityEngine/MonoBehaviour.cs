@@ -43,9 +43,7 @@ namespace UnityEngine
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, nonPublic: true);
             so.name = "";
-            ObjectRegistry.Register(so);
-            ObjectRegistry.Send(so, "Awake");
-            ObjectRegistry.Send(so, "OnEnable");
+            ObjectRegistry.Awaken(so);
             return so;
         }
     }

@@ -37,22 +37,22 @@ namespace UnityEngine
         public override int GetHashCode() => m_InstanceID;
         public override string ToString() => $"{name} ({GetType().Name})";
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null);
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null);
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, null);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Clone(original, null, false, (position, rotation));
+            (T)Clone(original, null, (position, rotation));
 
-        private static Object Clone(Object original, Transform parent, bool worldStays, (Vector3, Quaternion)? pose)
+        private static Object Clone(Object original, Transform parent, (Vector3, Quaternion)? pose)
         {
             if (!IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             switch (original)
             {
                 case GameObject go:
-                    return ObjectCloner.CloneGameObject(go, parent, worldStays, pose);
+                    return ObjectCloner.CloneGameObject(go, parent, pose);
                 case Component c:
-                    GameObject clone = ObjectCloner.CloneGameObject(c.gameObject, parent, worldStays, pose);
+                    GameObject clone = ObjectCloner.CloneGameObject(c.gameObject, parent, pose);
                     return clone.GetComponentAtIndex(c.gameObject.IndexOfComponent(c));
                 case ScriptableObject so:
                     return ObjectCloner.CloneScriptableObject(so);

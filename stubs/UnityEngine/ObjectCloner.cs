@@ -9,8 +9,8 @@ namespace UnityEngine
 {
     internal static class ObjectCloner
     {
-        internal static GameObject CloneGameObject(GameObject original, Transform parent, bool worldStays,
-            (Vector3 pos, Quaternion rot)? pose)
+        // Under a parent the copy keeps the original's local pose, as Instantiate(original, parent) does.
+        internal static GameObject CloneGameObject(GameObject original, Transform parent, (Vector3 pos, Quaternion rot)? pose)
         {
             var map = new Dictionary<Object, Object>();
             var pairs = new List<(Component from, Component to)>();
@@ -20,13 +20,10 @@ namespace UnityEngine
 
             foreach ((Component from, Component to) in pairs) CopySerializedFields(from, to, map);
 
-            Vector3 worldPos = original.transform.position;
-            Quaternion worldRot = original.transform.rotation;
             if (parent != null)
             {
                 root.transform.m_Parent = parent;
                 parent.m_Children.Add(root.transform);
-                if (worldStays) root.transform.SetPositionAndRotation(worldPos, worldRot);
             }
             if (pose is { } p) root.transform.SetPositionAndRotation(p.pos, p.rot);
 
@@ -69,9 +66,7 @@ namespace UnityEngine
             var copy = (ScriptableObject)Activator.CreateInstance(original.GetType(), nonPublic: true);
             CopySerializedFields(original, copy, new Dictionary<Object, Object>());
             copy.name = original.name + "(Clone)";
-            ObjectRegistry.Register(copy);
-            ObjectRegistry.Send(copy, "Awake");
-            ObjectRegistry.Send(copy, "OnEnable");
+            ObjectRegistry.Awaken(copy);
             return copy;
         }
 

@@ -86,6 +86,14 @@ namespace UnityEngine
             Send(mb, "OnEnable");
         }
 
+        // A ScriptableObject is live from its creation: Awake, then OnEnable.
+        internal static void Awaken(ScriptableObject so)
+        {
+            Register(so);
+            Send(so, "Awake");
+            Send(so, "OnEnable");
+        }
+
         internal static void Deactivate(MonoBehaviour mb, bool gameObjectDeactivated)
         {
             if (gameObjectDeactivated) Coroutines.StopAll(mb);
@@ -176,7 +184,7 @@ namespace UnityEngine
                             if (c is MonoBehaviour mb) Deactivate(mb, gameObjectDeactivated: true);
                     foreach (GameObject g in tree)
                         foreach (Component c in g.m_Components.ToArray())
-                            if (c is MonoBehaviour mb && mb.m_Awoken) { mb.CancelDestroyToken(); Send(mb, "OnDestroy"); }
+                            if (c is MonoBehaviour mb) SendOnDestroy(mb);
                     go.transform.m_Parent?.m_Children.Remove(go.transform);
                     foreach (GameObject g in tree)
                     {
@@ -190,7 +198,7 @@ namespace UnityEngine
                     if (comp is MonoBehaviour b)
                     {
                         Deactivate(b, gameObjectDeactivated: true);
-                        if (b.m_Awoken) { b.CancelDestroyToken(); Send(b, "OnDestroy"); }
+                        SendOnDestroy(b);
                     }
                     comp.gameObject?.m_Components.Remove(comp);
                     Kill(comp);
@@ -204,6 +212,14 @@ namespace UnityEngine
                     Kill(obj);
                     break;
             }
+        }
+
+        // Only a script that woke gets OnDestroy; its destroyCancellationToken is cancelled just before.
+        private static void SendOnDestroy(MonoBehaviour mb)
+        {
+            if (!mb.m_Awoken) return;
+            mb.CancelDestroyToken();
+            Send(mb, "OnDestroy");
         }
 
         private static void Kill(Object o)

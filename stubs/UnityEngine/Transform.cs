@@ -38,12 +38,11 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 
-        public Vector3 InverseTransformPoint(Vector3 p)
-        {
-            Vector3 local = rotation.inverse * (p - position);
-            Vector3 s = lossyScale;
-            return new Vector3(s.x != 0f ? local.x / s.x : 0f, s.y != 0f ? local.y / s.y : 0f, s.z != 0f ? local.z / s.z : 0f);
-        }
+        public Vector3 InverseTransformPoint(Vector3 p) => DivideByScale(rotation.inverse * (p - position), lossyScale);
+
+        // Per axis; a zero scale gives 0 on that axis.
+        private static Vector3 DivideByScale(Vector3 v, Vector3 s) =>
+            new Vector3(s.x != 0f ? v.x / s.x : 0f, s.y != 0f ? v.y / s.y : 0f, s.z != 0f ? v.z / s.z : 0f);
 
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
         {
@@ -70,9 +69,7 @@ namespace UnityEngine
             {
                 position = worldPos;
                 rotation = worldRot;
-                Vector3 ps = parent == null ? Vector3.one : parent.lossyScale;
-                localScale = new Vector3(ps.x != 0f ? worldScale.x / ps.x : 0f, ps.y != 0f ? worldScale.y / ps.y : 0f,
-                    ps.z != 0f ? worldScale.z / ps.z : 0f);
+                localScale = DivideByScale(worldScale, parent == null ? Vector3.one : parent.lossyScale);
             }
             if (wasAsset != gameObject.IsPrefabAsset) ObjectRegistry.SetAssetState(gameObject, gameObject.IsPrefabAsset);
             ObjectRegistry.ApplyActiveChanges(before);

@@ -1,4 +1,4 @@
-// Small working replacement for VContainer: the resolver (constructor, [Inject] method/field/property injection, lists of every registration).
+// Small working replacement for VContainer: the resolver (constructor and [Inject] method injection, lists of every registration).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,7 +9,6 @@ namespace VContainer
     public interface IObjectResolver : IDisposable
     {
         object Resolve(Type type);
-        void Inject(object instance);
     }
 
     public static class ObjectResolverExtensions
@@ -87,8 +86,6 @@ namespace VContainer
             }
         }
 
-        public void Inject(object instance) => InjectMembers(instance, null);
-
         // The [Inject] constructor, else the public one with the most parameters.
         private object Construct(RegistrationBuilder registration)
         {
@@ -108,18 +105,18 @@ namespace VContainer
             {
                 ParameterInfo parameter = parameters[i];
                 // An optional parameter that nothing is registered for keeps its default.
-                args[i] = TryParameter(registration, parameter.Name, parameter.ParameterType, out object value) ? value
+                args[i] = TryParameter(registration, parameter.ParameterType, out object value) ? value
                     : parameter.HasDefaultValue && !_map.ContainsKey(parameter.ParameterType) ? parameter.DefaultValue
                     : Resolve(parameter.ParameterType);
             }
             return args;
         }
 
-        private static bool TryParameter(RegistrationBuilder registration, string name, Type type, out object value)
+        private static bool TryParameter(RegistrationBuilder registration, Type type, out object value)
         {
-            foreach ((string Name, Type Type, object Value) p in registration?.Parameters ?? Enumerable.Empty<(string, Type, object)>())
+            foreach ((Type Type, object Value) p in registration.Parameters)
             {
-                if (p.Name != null ? p.Name == name : p.Type == type)
+                if (p.Type == type)
                 {
                     value = p.Value;
                     return true;
@@ -129,19 +126,12 @@ namespace VContainer
             return false;
         }
 
-        // Fields and properties first, then methods; base types before derived ones.
+        // [Inject] methods, base types before derived ones.
         private void InjectMembers(object instance, RegistrationBuilder registration)
         {
             if (instance == null) return;
             var chain = new List<Type>();
             for (Type t = instance.GetType(); t != null && t != typeof(object); t = t.BaseType) chain.Insert(0, t);
-            foreach (Type type in chain)
-            {
-                foreach (FieldInfo field in type.GetFields(Members).Where(f => f.IsDefined(typeof(InjectAttribute))))
-                    field.SetValue(instance, TryParameter(registration, field.Name, field.FieldType, out object v) ? v : Resolve(field.FieldType));
-                foreach (PropertyInfo property in type.GetProperties(Members).Where(p => p.IsDefined(typeof(InjectAttribute))))
-                    property.SetValue(instance, TryParameter(registration, property.Name, property.PropertyType, out object v) ? v : Resolve(property.PropertyType));
-            }
             foreach (Type type in chain)
             {
                 foreach (MethodInfo method in type.GetMethods(Members).Where(m => m.IsDefined(typeof(InjectAttribute))))

@@ -10,7 +10,7 @@ namespace VContainer
         internal readonly Type DefaultServiceType;
         internal readonly Lifetime Lifetime;
         internal readonly List<Type> ExplicitTypes = new();
-        internal readonly List<(string Name, Type Type, object Value)> Parameters = new();
+        internal readonly List<(Type Type, object Value)> Parameters = new();
         internal bool Self;
         internal bool Interfaces;
         internal bool HasInstance;
@@ -51,13 +51,7 @@ namespace VContainer
 
         public RegistrationBuilder WithParameter(Type type, object value)
         {
-            Parameters.Add((null, type, value));
-            return this;
-        }
-
-        public RegistrationBuilder WithParameter(string name, object value)
-        {
-            Parameters.Add((name, null, value));
+            Parameters.Add((type, value));
             return this;
         }
 
