@@ -2,6 +2,7 @@
 // scope's serialized fields point at, bakes the subscene's authoring objects into the default world, places the
 // scene's components and builds GameLifetimeScope. Shared by the example and the tests.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -18,6 +19,7 @@ using TorneMex.Core.Input;
 using TorneMex.Core.Player;
 using TorneMex.Core.Telemetry;
 using TorneMex.ECS.Components.Delivery;
+using TorneMex.ECS.Components.Shared;
 using TorneMex.ECS.Components.Spawning;
 using TorneMex.ECS.Components.Status;
 using TorneMex.Game.Animation;
@@ -52,6 +54,8 @@ namespace TorneMex.Example
         public const string EnemyId = "grunt";
         public GameLifetimeScope Scope;
         public World World;
+        public Entity Player;
+        (string field, object value)[] _scopeFields;
         public EnemyDefinitionSO Grunt;
         public SpawnProfileSO Profile;
         public SpellCardSO ChainLightning, Fireball, PetrolPool;
@@ -77,12 +81,26 @@ namespace TorneMex.Example
             throw new MissingFieldException(target.GetType().Name, field);
         }
 
-        static T Asset<T>(string name, params (string field, object value)[] fields) where T : ScriptableObject
+        /// <summary>An asset as Unity loads it: its serialized fields first, then its OnEnable.</summary>
+        static T Asset<T>(string name, params (string field, object value)[] fields) where T : ScriptableObject =>
+            ScriptableObject.LoadAsset<T>(asset =>
+            {
+                asset.name = name;
+                foreach (var (field, value) in fields) Set(asset, field, value);
+            });
+
+        /// <summary>A serialized list of an owner's nested [Serializable] row type, each row filled field by field.</summary>
+        public static IList Rows<TOwner>(string rowType, IEnumerable<(string field, object value)[]> rows)
         {
-            var asset = ScriptableObject.CreateInstance<T>();
-            asset.name = name;
-            foreach (var (field, value) in fields) Set(asset, field, value);
-            return asset;
+            Type type = typeof(TOwner).GetNestedType(rowType, BindingFlags.NonPublic | BindingFlags.Public);
+            var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(type));
+            foreach (var fields in rows)
+            {
+                object row = Activator.CreateInstance(type);
+                foreach (var (field, value) in fields) type.GetField(field).SetValue(row, value);
+                list.Add(row);
+            }
+            return list;
         }
 
         static T Component<T>(string name, List<GameObject> into, bool active, params (string field, object value)[] fields) where T : Component
@@ -121,9 +139,6 @@ namespace TorneMex.Example
         public static GameScene Load()
         {
             var s = new GameScene();
-            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-            camera.AddComponent<Camera>();
-            camera.transform.position = new Vector3(0f, 20f, -10f);
             // The root scene's analytics object (DontDestroyOnLoad); the player has given consent in the settings.
             new GameObject("GameAnalytics").AddComponent<GameAnalyticsTelemetryService>().GrantConsent();
 
@@ -162,8 +177,10 @@ namespace TorneMex.Example
             var cards = new[] { Rank.Seven, Rank.Seven, Rank.King, Rank.King, Rank.Two, Rank.Nine }
                 .Select((r, i) => Asset<PokerCardSO>($"{r}{(Suit)(i % 4)}", ("Rank", r), ("Suit", (Suit)(i % 4)))).ToList();
             var combos = Enum.GetValues<PokerCombination>();
-            var modifiers = Asset<PokerModifiers>("PokerModifiers", ("Modifiers", combos.ToDictionary(c => c, c => 1.0 + (int)c * 0.25)),
-                ("Aces", combos.ToDictionary(c => c, _ => 0)), ("SumCoeff", 1.0), ("CountPunish", 0.9), ("ScaleCoeff", 0.1));
+            var modifiers = Asset<PokerModifiers>("PokerModifiers",
+                ("_entries", Rows<PokerModifiers>("ModifierEntry", combos.Select(c => new (string, object)[] { ("combination", c), ("multiplier", 1.0 + (int)c * 0.25) }))),
+                ("_aces", Rows<PokerModifiers>("AcePerComb", combos.Select(c => new (string, object)[] { ("combination", c), ("num", 0) }))),
+                ("SumCoeff", 1.0), ("CountPunish", 0.9), ("ScaleCoeff", 0.1));
             s.Input = ScriptableObject.CreateInstance<InputReader>();
             s.SlowMo = Asset<SlowMoConfigSO>("SlowMo", ("_timeScale", 0.25f));
 
@@ -180,26 +197,15 @@ namespace TorneMex.Example
             Component<XpRewardRegistryAuthoring>("XpRewardRegistry", authoring, true, ("_levelingConfig", leveling), ("_orbPrefab", orbPrefab), ("_enemies", new[] { s.Grunt }));
             Component<StatusTintConfigAuthoring>("StatusTintConfig", authoring, true, ("_config", tint));
             Component<ProjectileAuthoring>("EnemyProjectile", authoring, true);
-            Baking.Bake(s.World, authoring.ToArray());
+            s.Player = Baking.Bake(s.World, authoring.ToArray())[0];
+            // Unity Physics' own authoring bakes the player object's collider: a sphere on the player layer.
+            s.World.EntityManager.AddComponentData(s.Player, new Unity.Physics.PhysicsCollider { Value = Unity.Physics.SphereCollider.Create(
+                new Unity.Physics.SphereGeometry { Radius = 0.5f }, new Unity.Physics.CollisionFilter { BelongsTo = PhysicsLayers.Player, CollidesWith = PhysicsLayers.Projectile | PhysicsLayers.Enemy }, Unity.Physics.Material.Default) });
             // Authoring objects live in the subscene only; at runtime there are just their entities.
             authoring.ForEach(UnityEngine.Object.DestroyImmediate);
 
-            // The scene's components, inactive until the scope has been built.
-            var scene = new List<GameObject>();
-            var initializer = Component<SpawnSystemInitializer>("SpawnSystem", scene, false, ("_profile", s.Profile));
-            Component<SpawnRequestBridge>("SpawnRequestBridge", scene, false, ("_initializer", initializer));
-            Component<DrawManager>("DrawManager", scene, false);
-            Component<CardVfxPool>("CardVfxPool", scene, false);
-            Component<AnimationBridge>("AnimationBridge", scene, false);
-            Component<EnemyEventBroadcastBridge>("EnemyEventBroadcastBridge", scene, false);
-            Component<EnemySpawnBridge>("EnemySpawnBridge", scene, false);
-            Component<XpCollectionBridge>("XpCollectionBridge", scene, false);
-            Component<HUDManager>("HUD", scene, false);
-            Component<PauseMenuManager>("PauseMenu", scene, false);
-            Component<CardPickManager>("CardPick", scene, false);
-            Component<GameOverManager>("GameOver", scene, false);
-
-            s.Scope = Component<GameLifetimeScope>("GameLifetimeScope", scene, false,
+            s._scopeFields = new (string, object)[]
+            {
                 ("_enemyDefinitions", new List<EnemyDefinitionSO> { s.Grunt }),
                 ("_levelingConfig", leveling),
                 ("_milestoneCatalog", Asset<MilestoneCatalogSO>("Milestones")),
@@ -220,11 +226,37 @@ namespace TorneMex.Example
                 ("_pokerModifiers", modifiers),
                 ("_damageNumberConfig", s.DamageNumbers),
                 ("_playerStats", playerStats),
-                ("_statusTintConfig", tint));
-            // LifetimeScope runs early (its execution order), so its Awake builds the container before the others wake.
-            s.Scope.gameObject.SetActive(true);
-            foreach (var go in scene) go.SetActive(true);
+                ("_statusTintConfig", tint),
+            };
+            s.OpenScene();
             return s;
+        }
+
+        /// <summary>Loads the Game scene into the default world as it stands: places the scene's components, inactive
+        /// until the scope (its Awake) has been built, then activates them.</summary>
+        public void OpenScene()
+        {
+            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            camera.AddComponent<Camera>();
+            camera.transform.position = new Vector3(0f, 20f, -10f);
+            var scene = new List<GameObject>();
+            var initializer = Component<SpawnSystemInitializer>("SpawnSystem", scene, false, ("_profile", Profile));
+            Component<SpawnRequestBridge>("SpawnRequestBridge", scene, false, ("_initializer", initializer));
+            Component<DrawManager>("DrawManager", scene, false);
+            Component<CardVfxPool>("CardVfxPool", scene, false);
+            Component<AnimationBridge>("AnimationBridge", scene, false);
+            Component<EnemyEventBroadcastBridge>("EnemyEventBroadcastBridge", scene, false);
+            Component<EnemySpawnBridge>("EnemySpawnBridge", scene, false);
+            Component<XpCollectionBridge>("XpCollectionBridge", scene, false);
+            Component<HUDManager>("HUD", scene, false);
+            Component<PauseMenuManager>("PauseMenu", scene, false);
+            Component<CardPickManager>("CardPick", scene, false);
+            Component<GameOverManager>("GameOver", scene, false);
+
+            Scope = Component<GameLifetimeScope>("GameLifetimeScope", scene, false, _scopeFields);
+            // LifetimeScope runs early (its execution order), so its Awake builds the container before the others wake.
+            Scope.gameObject.SetActive(true);
+            foreach (var go in scene) go.SetActive(true);
         }
     }
 }

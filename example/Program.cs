@@ -13,6 +13,7 @@ using TorneMex.Cards.Spell.Events;
 using TorneMex.Cards.Spell.Logic;
 using TorneMex.ECS.Components.Enemy;
 using TorneMex.ECS.Components.Health;
+using TorneMex.ECS.Components.Projectile;
 using TMPro;
 using TorneMex.Core.Interfaces;
 using TorneMex.Example;
@@ -55,11 +56,26 @@ var labels = new List<string>();
 var shownBefore = new HashSet<DamageNumber>();
 float damage = 0f;
 int spawned = 0;
+
+// The shooter this commit doesn't hold: the scene's enemy projectile, fired from 6 m away straight at the player.
+var shot = em.CreateEntityQuery(ComponentType.ReadOnly<EnemyProjectileTag>()).GetSingletonEntity();
+em.SetComponentData(shot, LocalTransform.FromPosition(new float3(0f, 0f, 6f)));
+em.SetComponentData(shot, new ProjectileMovementData { Direction = new float3(0f, 0f, -1f), Speed = 4f });
+em.SetComponentData(shot, new ProjectileLifetimeData { Remaining = 3f });
+em.SetComponentData(shot, new ProjectileDamageData { Amount = 10f });
+float playerHealth = em.GetComponentData<HealthData>(scene.Player).Current;
 void Frames(int count)
 {
     for (int i = 0; i < count; i++)
     {
         FrameRunner.Step();
+        float health = em.GetComponentData<HealthData>(scene.Player).Current;
+        if (shot != Entity.Null && !em.Exists(shot))
+        {
+            Console.WriteLine($"  t={Time.time:0.00}s the enemy projectile reached the player: health {playerHealth:0.#} -> {health:0.#}");
+            shot = Entity.Null;
+        }
+        playerHealth = health;
         var alive = Enemies();
         foreach (var e in seen.Keys.Except(alive).ToList()) { damage += seen[e]; seen.Remove(e); }
         foreach (var e in alive)

@@ -39,10 +39,17 @@ namespace UnityEngine
     {
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
 
-        public static ScriptableObject CreateInstance(Type type)
+        public static ScriptableObject CreateInstance(Type type) => Make(type, null);
+
+        // Stand-in API: an asset as loading makes it, its serialized fields filled before Awake and OnEnable.
+        public static T LoadAsset<T>(Action<T> deserialize) where T : ScriptableObject =>
+            (T)Make(typeof(T), so => deserialize((T)so));
+
+        private static ScriptableObject Make(Type type, Action<ScriptableObject> deserialize)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, nonPublic: true);
             so.name = "";
+            deserialize?.Invoke(so);
             ObjectRegistry.Awaken(so);
             return so;
         }

@@ -20,13 +20,13 @@ namespace VContainer
             return registration;
         }
 
-        // Scene components are resolved (found or created, then injected) as soon as the container exists.
+        // Scene components in the hierarchy are found and injected as soon as the container exists.
         public IObjectResolver Build()
         {
             var container = new Container(_registrations);
             foreach (RegistrationBuilder registration in _registrations)
             {
-                if (registration.IsComponent) container.Resolve(registration);
+                if (registration.ResolveOnBuild) container.Resolve(registration);
             }
             return container;
         }

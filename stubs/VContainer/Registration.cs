@@ -19,6 +19,7 @@ namespace VContainer
         internal Func<IObjectResolver, object> Create;
         internal bool Owned = true;
         internal bool IsComponent;
+        internal bool ResolveOnBuild;
 
         internal RegistrationBuilder(Type implementationType, Type defaultServiceType, Lifetime lifetime)
         {

@@ -1,4 +1,3 @@
-using System.Reflection;
 using TorneMex.Cards.Poker.Data;
 using TorneMex.Cards.Poker.Enums;
 using TorneMex.Example;
@@ -10,9 +9,6 @@ namespace TorneMex.Tests
     public static class TestAssets
     {
         public static T Set<T>(this T target, string field, object value) => GameScene.Set(target, field, value);
-
-        public static object Call(this object target, string method, params object[] args) =>
-            target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);
 
         public static PokerCardSO Card(Rank rank, Suit suit) =>
             ScriptableObject.CreateInstance<PokerCardSO>().Set("Rank", rank).Set("Suit", suit);

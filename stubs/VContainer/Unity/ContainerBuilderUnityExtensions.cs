@@ -14,11 +14,12 @@ namespace VContainer.Unity
             => builder.Register(new RegistrationBuilder(typeof(T), typeof(T), Lifetime.Singleton)
             {
                 IsComponent = true,
+                ResolveOnBuild = true,
                 Owned = false,
                 Create = _ => FindLive<T>()
             });
 
-        // A fresh GameObject carrying the component, made and injected when the container is built.
+        // A fresh GameObject carrying the component, made and injected when something first resolves it.
         public static RegistrationBuilder RegisterComponentOnNewGameObject<T>(this IContainerBuilder builder, Lifetime lifetime, string name = null)
             where T : Component
             => builder.Register(new RegistrationBuilder(typeof(T), typeof(T), lifetime)

@@ -26,7 +26,8 @@ namespace VContainer.Unity
         {
         }
 
-        // Every singleton registered as an entry-point interface gets Initialize, then Start, then StartAsync.
+        // Every singleton registered as an entry-point interface gets Initialize, then Start, then StartAsync;
+        // one that throws is logged and the others still run.
         public void Build()
         {
             var builder = new ContainerBuilder();
@@ -36,11 +37,23 @@ namespace VContainer.Unity
             _cancellation = new CancellationTokenSource();
 
             foreach (IInitializable initializable in container.ResolveAll(typeof(IInitializable)))
-                initializable.Initialize();
+                Call(initializable.Initialize);
             foreach (IStartable startable in container.ResolveAll(typeof(IStartable)))
-                startable.Start();
+                Call(startable.Start);
             foreach (IAsyncStartable startable in container.ResolveAll(typeof(IAsyncStartable)))
-                startable.StartAsync(_cancellation.Token).Forget();
+                Call(() => startable.StartAsync(_cancellation.Token).Forget());
+        }
+
+        private static void Call(Action entryPoint)
+        {
+            try
+            {
+                entryPoint();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
         }
 
         public void Dispose()

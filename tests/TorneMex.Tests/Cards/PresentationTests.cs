@@ -1,8 +1,6 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using FMOD.Studio;
 using FMODUnity;
 using TorneMex.Cards.Poker.Data;
@@ -152,23 +150,14 @@ namespace TorneMex.Tests.Cards
         public void SpriteRegistryFindsEachCardByItsKey()
         {
             FrameRunner.Reset();
-            Type entryType = typeof(PokerCardSpriteRegistry).GetNestedType("SpriteEntry", BindingFlags.NonPublic);
-            var entries = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(entryType));
-            Sprite Entry(string key, Sprite sprite)
+            Sprite seven = new(), ten = new(), queen = new(), ace = new(), king = new();
+            var rows = new (string key, Sprite sprite)[]
             {
-                object entry = Activator.CreateInstance(entryType);
-                entryType.GetField("key").SetValue(entry, key);
-                entryType.GetField("sprite").SetValue(entry, sprite);
-                entries.Add(entry);
-                return sprite;
-            }
-            Sprite seven = Entry("card_clubs_07", new Sprite()), ten = Entry("card_diamonds_10", new Sprite());
-            Sprite queen = Entry("card_hearts_Q", new Sprite()), ace = Entry("card_spades_A", new Sprite());
-            Entry("card_hearts_02", null);
-            Entry("card_spades_K", new Sprite());
-            Sprite king = Entry("card_spades_K", new Sprite());
-            var registry = ScriptableObject.CreateInstance<PokerCardSpriteRegistry>().Set("_entries", entries);
-            registry.Call("OnEnable");
+                ("card_clubs_07", seven), ("card_diamonds_10", ten), ("card_hearts_Q", queen), ("card_spades_A", ace),
+                ("card_hearts_02", null), ("card_spades_K", new Sprite()), ("card_spades_K", king),
+            };
+            var entries = TorneMex.Example.GameScene.Rows<PokerCardSpriteRegistry>("SpriteEntry", rows.Select(r => new (string, object)[] { ("key", r.key), ("sprite", r.sprite) }));
+            var registry = ScriptableObject.LoadAsset<PokerCardSpriteRegistry>(r => r.Set("_entries", entries));
 
             Assert.Same(seven, registry.GetSprite(Suit.Clubs, Rank.Seven));
             Assert.Same(ten, registry.GetSprite(Suit.Diamonds, Rank.Ten));

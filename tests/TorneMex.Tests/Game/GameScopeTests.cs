@@ -51,9 +51,8 @@ namespace TorneMex.Tests.Game
             Type[] services =
             {
                 typeof(IEnemySpawner), typeof(IPlayerHealth), typeof(IPlayerPositionProvider), typeof(SpellCaster), typeof(PokerSelectionService),
-                typeof(ITelemetryService), typeof(RunXPService), typeof(RunTimerService), typeof(RunStatsService), typeof(SlowMoService),
-                typeof(IAnimationCompanionFactory), typeof(AnimationBridge), typeof(ISaveService), typeof(DamageNumberBridge), typeof(DrawManager),
-                typeof(TorneMex.Game.UI.HUD.Managers.HUDManager), typeof(TorneMex.Game.State.GameStateService), typeof(TorneMex.UI.Audio.UIAudioService),
+                typeof(ITelemetryService), typeof(RunXPService), typeof(SlowMoService), typeof(IAnimationCompanionFactory), typeof(AnimationBridge),
+                typeof(ISaveService), typeof(DamageNumberBridge), typeof(DrawManager), typeof(TorneMex.UI.Audio.UIAudioService),
             };
             Assert.All(services, t => Assert.NotNull(s.Scope.Container.Resolve(t)));
             // The scene's DrawManager was injected before it woke: both hands have been dealt.
@@ -160,6 +159,24 @@ namespace TorneMex.Tests.Game
             Assert.True(health.IsDead);
             Assert.Single(Played("event:/Player/Hurt"));
             Assert.Single(Played("event:/Player/Dead"));
+        }
+
+        [Fact]
+        public void PlayerHealthEventsStillArriveWhenTheGameSceneIsLoadedAgain()
+        {
+            var s = Load();
+            FrameRunner.Run(5);
+            // SceneLoader's single-mode load: the scene's objects go at the end of the frame, the world stays.
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Game");
+            FrameRunner.Step();
+            s.OpenScene();
+            var changes = new List<float>();
+            s.Resolve<IPlayerHealth>().OnHealthChanged += (current, _) => changes.Add(current);
+
+            s.Damage(s.Player, 10f);
+            FrameRunner.Run(2);
+            Assert.Equal(90f, changes.Last());
+            Assert.DoesNotContain(Debug.Logs, l => l.type is LogType.Error or LogType.Exception);
         }
 
         [Fact]
@@ -271,6 +288,21 @@ namespace TorneMex.Tests.Game
             // The autosave writes off the main thread.
             Assert.True(System.Threading.SpinWait.SpinUntil(() => File.Exists(file), 5000));
             Assert.Contains("\"Gold\": 42", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void AnUnreadableSaveIsLoggedAndTheOtherEntryPointsStillStart()
+        {
+            string data = NewDataFolder(), file = Path.Combine(data, "saves", "default.json");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "[]");
+            File.WriteAllText(file + ".bak", "[]");
+            Load(data);
+            Assert.Contains(Debug.Logs, l => l.type == LogType.Exception);
+
+            new InputSystem_Actions().Player.SlowMo.Press();
+            FrameRunner.Step();
+            Assert.Equal(0.25f, Time.timeScale);
         }
 
         [Fact]

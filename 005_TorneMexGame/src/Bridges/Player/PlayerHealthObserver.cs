@@ -22,6 +22,8 @@ namespace TorneMex.Game.Bridges.Player
         public event Action<float, float> OnHealthChanged;
         public event Action OnDied;
 
+        private Entity _eventBusEntity;
+
         [Inject]
         public void Construct(SignalBus signalBus)
         {
@@ -30,8 +32,16 @@ namespace TorneMex.Game.Bridges.Player
             // Added at container build, before the first world update, because the publish system
             // reads the singleton on every update.
             EntityManager em = World.DefaultGameObjectInjectionWorld.EntityManager;
-            Entity entity = em.CreateEntity();
-            em.AddComponentData(entity, new EventBusComponent { EventBus = signalBus });
+            _eventBusEntity = em.CreateEntity();
+            em.AddComponentData(_eventBusEntity, new EventBusComponent { EventBus = signalBus });
+        }
+
+        // The default world outlives the scene: the singleton goes with its scope's observer, so the
+        // next Game scope's observer adds the only one.
+        private void OnDestroy()
+        {
+            World world = World.DefaultGameObjectInjectionWorld;
+            if (world != null && world.IsCreated) world.EntityManager.DestroyEntity(_eventBusEntity);
         }
 
         private void OnPlayerHealthChanged(PlayerHealthChangedEvent ev)

@@ -3,6 +3,7 @@ using TorneMex.Core.Events;
 using TorneMex.ECS.Components.Delivery;
 using Unity.Entities;
 using VContainer;
+using VContainer.Unity;
 
 namespace TorneMex.Game.Bridges.Spell
 {
@@ -10,7 +11,7 @@ namespace TorneMex.Game.Bridges.Spell
     /// Fires SpellPersistentAoeEndedSignal for each zone in the PendingPersistentAoeEnded buffer
     /// and clears it.
     /// </summary>
-    public sealed class SpellPersistentAoeEndBridge : SingletonBridge
+    public sealed class SpellPersistentAoeEndBridge : SingletonBridge, IStartable
     {
         private SignalBus _signalBus;
 
@@ -20,6 +21,11 @@ namespace TorneMex.Game.Bridges.Spell
         public void Construct(SignalBus signalBus)
         {
             _signalBus = signalBus;
+        }
+
+        // An entry point, so the scope's start creates this bridge; nothing else resolves it.
+        void IStartable.Start()
+        {
         }
 
         protected override void OnTick()
