@@ -193,14 +193,29 @@ namespace TorneMex.Tests.Game
             Assert.Equal(new[] { "grunt" }, died);
             Assert.Equal(0, s.Em().GetBuffer<PendingEnemyDeathEvent>(s.All<PendingEnemyDeathEvent>().Single()).Length);
 
-            s.Bus.Fire(new RunStartedSignal("gunslinger"));
+            // Nothing in the game completes a run yet; the signal is fired as its sender would.
             s.Bus.Fire(new RunCompletedSignal("gunslinger", 120));
-            s.Bus.Fire(new RunFailedSignal("gunslinger", 40, "Overrun", 95f));
-            Assert.Equal(new[]
-            {
-                "Design Combat:EnemyKilled:grunt", "Progression Start Run:gunslinger", "Progression Complete Run:gunslinger score 120",
-                "Progression Fail Run:gunslinger score 40", "Design Run:Failed:Overrun = 95",
-            }, GameAnalytics.Recorded.Skip(before).Select(e => e.ToString()));
+            Assert.Equal(new[] { "Design Combat:EnemyKilled:grunt", "Progression Complete Run:gunslinger score 120" },
+                GameAnalytics.Recorded.Skip(before).Select(e => e.ToString()));
+        }
+
+        [Fact]
+        public void TheRunStartsWithTheScopeAndFailsOnceWhenThePlayerDies()
+        {
+            int before = GameAnalytics.Recorded.Count;
+            var s = Load();
+            FrameRunner.Run(70);
+            s.Damage(s.Enemies()[0], 1000f);
+            FrameRunner.Run(30);
+            s.Damage(s.Player, 500f);
+            FrameRunner.Run(5);
+            s.Damage(s.Player, 500f);
+            FrameRunner.Run(5);
+
+            string[] run = GameAnalytics.Recorded.Skip(before).Select(e => e.ToString()).Where(e => e.Contains("Run")).ToArray();
+            Assert.Equal(new[] { "Progression Start Run:PlayerStats", "Progression Fail Run:PlayerStats score 3" }, run[..2]);
+            // The reason, with the seconds from the scope's start to the death (101 frames).
+            Assert.StartsWith("Design Run:Failed:Killed = 1.68", Assert.Single(run[2..]));
         }
 
         [Fact]
