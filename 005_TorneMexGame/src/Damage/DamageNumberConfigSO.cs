@@ -50,7 +50,7 @@ namespace TorneMex.Game.Damage
 
         public float NormalizedDamage(float damage)
         {
-            return _maxDamage > _minDamage ? Mathf.Clamp01((damage - _minDamage) / (_maxDamage - _minDamage)) : 1f;
+            return Mathf.Clamp01((damage - _minDamage) / (_maxDamage - _minDamage));
         }
     }
 }

@@ -65,7 +65,13 @@ namespace TorneMex.UI.Controls
         public float Value
         {
             get => _slider.value;
-            set => _slider.value = value;
+            set
+            {
+                _slider.value = value;
+                // The slider sends its change event only while on a panel, so the readout is synced
+                // here too.
+                SyncValueLabel(_slider.value);
+            }
         }
 
         private void OnDetachedFromPanel(DetachFromPanelEvent _)

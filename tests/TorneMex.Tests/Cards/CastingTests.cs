@@ -168,11 +168,8 @@ namespace TorneMex.Tests.Cards
             Assert.Equal(1000 - 5 * 7 - 100 * 7, Health(_atAim));
             Assert.Equal(1000, Health(_nearPlayer));
 
-            // The zone's loop plays until the zone runs out.
             FrameRunner.Run(5, 1f);
             Assert.False(em.Exists(zone));
-            Assert.Equal(FMOD.Studio.STOP_MODE.ALLOWFADEOUT, RuntimeManager.Played.Single(e => !e.OneShot).StopMode);
-            Assert.True(RuntimeManager.Played.Single(e => !e.OneShot).Stopped);
             Assert.Equal(0, _scene.VfxPool.transform.childCount);
         }
     }

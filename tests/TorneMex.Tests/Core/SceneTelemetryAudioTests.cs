@@ -197,7 +197,7 @@ namespace TorneMex.Tests.Core
 
             Assert.Equal(new[] { "event:/UI/Click", "event:/UI/Hover", "event:/UI/Accept" }, RuntimeManager.Played.Select(p => p.Path));
             Assert.All(RuntimeManager.Played, p => Assert.True(p.OneShot));
-            Assert.True(Debug.Logs.Count(l => l.message.Contains("'Select'")) <= 1);
+            Assert.Single(Debug.Logs, l => l.message.Contains("'Select'"));
         }
     }
 }

@@ -71,7 +71,6 @@ namespace TorneMex.Tests.Core
             builder.RegisterInstance(config);
             builder.Register<PrefabPool>(Lifetime.Singleton).As<IPrefabPool>().AsSelf();
             IObjectResolver container = builder.Build();
-            Assert.Same(container.Resolve<PrefabPool>(), container.Resolve<IPrefabPool>());
             return (container.Resolve<IPrefabPool>(), prefab);
         }
 

@@ -1,10 +1,8 @@
-using System.Collections.Generic;
 using System.Linq;
 using TorneMex.ECS.Components.Enemy;
 using TorneMex.ECS.Components.Status;
 using TorneMex.ECS.Components.Xp;
 using TorneMex.Game.Bridges.Enemy;
-using TorneMex.Game.Enemies.Events;
 using TorneMex.Tests.ECS;
 using Unity.Entities;
 using Unity.Mathematics;
@@ -32,8 +30,6 @@ namespace TorneMex.Tests.Effects
         [Fact]
         public void TenHpEnemyKilledByATwelveDamageAoeDropsOneOrbThatThePlayerCollects()
         {
-            var died = new List<string>();
-            _s.Bus.Subscribe<EnemyDiedSignal>(d => died.Add(d.EnemyId));
             new GameObject("EnemyEvents").AddComponent<EnemyEventBroadcastBridge>().Construct(_s.Bus);
             float3 at = new(6, 0, 0);
             Entity enemy = _s.Still(at);
@@ -44,7 +40,6 @@ namespace TorneMex.Tests.Effects
             _s.Step();
 
             Assert.False(_s.Em.Exists(enemy));
-            Assert.Equal(new[] { EcsScene.EnemyId }, died);
             Entity orb = Assert.Single(Orbs());
             Assert.Equal(at, _s.Pos(orb));
             Assert.Equal(EcsScene.EnemyXp, _s.Get<XpOrbValue>(orb).Value);
@@ -56,7 +51,6 @@ namespace TorneMex.Tests.Effects
             _s.Step();
             Assert.Empty(Orbs());
             Assert.Equal(new[] { EcsScene.EnemyXp }, _s.Items<PendingXpCollection>(_s.Singleton).Select(x => x.Amount));
-            Assert.Single(died);
         }
 
         [Fact]

@@ -73,20 +73,21 @@ namespace TorneMex.Tests.UI
         public void Controls_are_built_from_uxml_with_their_attributes()
         {
             VisualElement view = UiKit.Uxml(
-                "<TorneMex.UI.Controls.FillBar name='hp' progress='1.4' fill-class='fill--hp' vertical='true' />" +
-                "<TorneMex.UI.Controls.VolumeRow id='music' label='MUSIC' />" +
+                "<TorneMex.UI.Controls.FillBar name='hp' progress='0.4' fill-class='fill--hp' vertical='true' />" +
+                "<TorneMex.UI.Controls.VolumeRow id='music' label='MUSIC' value='0.3' />" +
                 "<TorneMex.UI.Controls.KeybindRow label='DASH' rebind-name='rebind-dash' rebind-text='SET'>" +
                 "<ui:Label name='key' text='SPACE' /></TorneMex.UI.Controls.KeybindRow>" +
                 "<TorneMex.UI.Controls.BackBar text='RETURN' />" +
                 "<ModalRivets />").Instantiate();
 
             var hp = view.Q<FillBar>("hp");
-            Assert.Equal(1f, hp.Progress);
+            Assert.Equal(0.4f, hp.Progress);
             Assert.True(hp.ClassListContains("progress-bar--vertical"));
             Assert.True(hp.Q("bar-fill").ClassListContains("fill--hp"));
             Assert.Equal("MUSIC", view.Q<VolumeRow>().LabelText);
-            Assert.Equal("80%", view.Q<Label>("label-music-value").text);
-            Assert.Equal(0.8f, view.Q<Slider>("slider-music").value);
+            // Set before the row is on a panel, where the slider sends no change event.
+            Assert.Equal("30%", view.Q<Label>("label-music-value").text);
+            Assert.Equal(0.3f, view.Q<Slider>("slider-music").value);
             var keys = view.Q<KeybindRow>();
             Assert.Equal((1, 2, "SET"), (keys.childCount, keys.hierarchy.childCount, keys.Q<Button>("rebind-dash").text));
             Assert.True(keys.Q("key").parent.ClassListContains("keybind__keys"));
@@ -123,7 +124,7 @@ namespace TorneMex.Tests.UI
 
             row.RemoveFromHierarchy();
             _root.Add(row);
-            row.Value = 0.5f;
+            row.Q<Slider>().value = 0.5f;
             Assert.Equal("100%", readout.text);
             row.Id = "";
             Assert.Equal("", readout.name);

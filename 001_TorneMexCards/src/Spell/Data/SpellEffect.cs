@@ -54,7 +54,7 @@ namespace TorneMex.Cards.Spell.Data
         public GameObject VfxPrefab => _vfxPrefab;
 
         /// <summary>
-        /// Per-effect spawn resolution. Only <c>Line</c> and <c>AreaOfEffect</c> read the player
+        /// Per-effect spawn resolution. Only <c>Line</c> and <c>Aoe</c> read the player
         /// position (effect starts where the player is, facing the aim point); the other
         /// deliveries use the aim point verbatim.
         /// </summary>
@@ -73,7 +73,7 @@ namespace TorneMex.Cards.Spell.Data
         }
 
         /// <summary>
-        /// Radius for VFX scaling: 1 for Instant and Line deliveries, otherwise the effect radius.
+        /// Radius for VFX scaling: 1 for Line deliveries, otherwise the effect radius.
         /// </summary>
         public float VisualRadius
         {

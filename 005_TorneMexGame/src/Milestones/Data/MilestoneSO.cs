@@ -10,8 +10,6 @@ namespace TorneMex.Game.Milestones.Data
         private string _milestoneId = "";
 
         /// <summary>Stable content id persisted in saves. Defaults to asset name.</summary>
-        public string MilestoneId => string.IsNullOrEmpty(_milestoneId) ? name : _milestoneId;
-
-        public string SaveId => MilestoneId;
+        public string SaveId => string.IsNullOrEmpty(_milestoneId) ? name : _milestoneId;
     }
 }
