@@ -15,7 +15,6 @@ namespace FMODUnity
         public bool OneShot;
         public Vector3 Position;
         public GameObject AttachedTo;
-        public float Time;
         public bool Started;
         public bool Stopped;
         public STOP_MODE StopMode;
@@ -69,7 +68,6 @@ namespace FMODUnity
             {
                 Guid = reference.Guid,
                 Path = reference.Path ?? (_paths.TryGetValue(reference.Guid, out var p) ? p : null),
-                Time = UnityEngine.Time.time,
             };
             lock (_played) _played.Add(e);
             return e;

@@ -5,13 +5,10 @@ namespace TMPro
 {
     public class TMP_FontAsset : ScriptableObject
     {
-        public Font sourceFontFile { get; private set; }
-
         // A dynamic font asset over the given font.
         public static TMP_FontAsset CreateFontAsset(Font font)
         {
             var asset = CreateInstance<TMP_FontAsset>();
-            asset.sourceFontFile = font;
             asset.name = font.name + " SDF";
             return asset;
         }

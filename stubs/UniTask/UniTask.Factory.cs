@@ -12,15 +12,12 @@ namespace Cysharp.Threading.Tasks
     public readonly partial struct UniTask
     {
         // Resumes on the next frame.
-        public static UniTask Yield() => Yield(CancellationToken.None);
-
         public static UniTask Yield(CancellationToken cancellationToken)
         {
             int frame = Time.frameCount;
             return UniTaskLoop.WaitFor(() => Time.frameCount > frame, cancellationToken);
         }
 
-        public static UniTask NextFrame() => Yield(CancellationToken.None);
         public static UniTask NextFrame(CancellationToken cancellationToken) => Yield(cancellationToken);
 
         public static UniTask WaitUntil(Func<bool> predicate, CancellationToken cancellationToken = default) =>
@@ -28,9 +25,6 @@ namespace Cysharp.Threading.Tasks
 
         public static UniTask WaitForSeconds(float duration, bool ignoreTimeScale = false, CancellationToken cancellationToken = default) =>
             Delay(TimeSpan.FromSeconds(duration), ignoreTimeScale ? DelayType.UnscaledDeltaTime : DelayType.DeltaTime, cancellationToken);
-
-        public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale = false, CancellationToken cancellationToken = default) =>
-            Delay(TimeSpan.FromMilliseconds(millisecondsDelay), ignoreTimeScale ? DelayType.UnscaledDeltaTime : DelayType.DeltaTime, cancellationToken);
 
         // Counts game time (scaled by Time.timeScale) or unscaled time, from the frame it was asked in.
         public static UniTask Delay(TimeSpan delayTimeSpan, DelayType delayType = DelayType.DeltaTime, CancellationToken cancellationToken = default)

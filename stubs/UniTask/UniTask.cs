@@ -17,10 +17,9 @@ namespace Cysharp.Threading.Tasks
         public Awaiter GetAwaiter() => new(m_Promise);
 
         // Fire-and-forget: a failure is logged, a cancellation is ignored.
-        public void Forget() => ForgetCore(m_Promise);
-
-        internal static void ForgetCore(Promise promise)
+        public void Forget()
         {
+            Promise promise = m_Promise;
             promise?.OnCompleted(() =>
             {
                 try { promise.ThrowIfFailed(); }
@@ -51,8 +50,6 @@ namespace Cysharp.Threading.Tasks
         public UniTask(T result) { m_Promise = null; m_Result = result; }
 
         public Awaiter GetAwaiter() => new(m_Promise, m_Result);
-
-        public void Forget() => UniTask.ForgetCore(m_Promise);
 
         public readonly struct Awaiter : ICriticalNotifyCompletion
         {

@@ -1,6 +1,5 @@
 // Small working replacement for UniTask's player-loop runner: pending waits and continuations posted to the
-// main thread, run by FrameRunner once per frame (RunPending). A post that no frame picks up while the frame
-// loop is idle (for example a test awaiting a save) runs after 100 ms on its own, so an await never hangs.
+// main thread, run by FrameRunner once per frame (RunPending) and only then, as in UniTask.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -17,28 +16,10 @@ namespace Cysharp.Threading.Tasks
             public CancellationToken Token;
         }
 
-        private sealed class Posted
-        {
-            public Action Action;
-            public Timer Fallback; // held here so it is not collected
-            public int Taken;
-
-            public void Run()
-            {
-                if (Interlocked.Exchange(ref Taken, 1) != 0) return;
-                Fallback?.Dispose();
-                Action();
-            }
-        }
-
         private static readonly List<Wait> s_Waits = new();
 
-        private static readonly ConcurrentQueue<Posted> s_Posts = new();
+        private static readonly ConcurrentQueue<Action> s_Posts = new();
         private static int s_MainThreadId = Environment.CurrentManagedThreadId;
-        private static long s_LastFrameTicks = Environment.TickCount64;
-
-        private static bool FrameLoopIdle =>
-            !UnityEngine.FrameRunner.InFrame && Environment.TickCount64 - Interlocked.Read(ref s_LastFrameTicks) > 100;
 
         // The main thread is the one that runs the frames.
         internal static bool IsMainThread => Environment.CurrentManagedThreadId == s_MainThreadId;
@@ -51,21 +32,12 @@ namespace Cysharp.Threading.Tasks
             return new UniTask(promise);
         }
 
-        internal static void Post(Action continuation)
-        {
-            var posted = new Posted { Action = continuation };
-            posted.Fallback = new Timer(_ =>
-            {
-                if (Volatile.Read(ref posted.Taken) == 1) posted.Fallback?.Dispose();
-                else if (FrameLoopIdle) posted.Run();
-            }, null, 100, 100);
-            s_Posts.Enqueue(posted);
-        }
+        internal static void Post(Action continuation) => s_Posts.Enqueue(continuation);
 
         internal static bool RunPosts()
         {
             bool any = false;
-            while (s_Posts.TryDequeue(out Posted p)) { any = true; p.Run(); }
+            while (s_Posts.TryDequeue(out Action a)) { any = true; a(); }
             return any;
         }
 
@@ -73,7 +45,6 @@ namespace Cysharp.Threading.Tasks
         public static void RunPending()
         {
             s_MainThreadId = Environment.CurrentManagedThreadId;
-            Interlocked.Exchange(ref s_LastFrameTicks, Environment.TickCount64);
             RunPosts();
             Wait[] waits;
             lock (s_Waits) waits = s_Waits.ToArray();
@@ -97,7 +68,7 @@ namespace Cysharp.Threading.Tasks
         internal static void Reset()
         {
             lock (s_Waits) s_Waits.Clear();
-            while (s_Posts.TryDequeue(out Posted p)) { p.Taken = 1; p.Fallback?.Dispose(); }
+            s_Posts.Clear();
             s_MainThreadId = Environment.CurrentManagedThreadId;
         }
     }

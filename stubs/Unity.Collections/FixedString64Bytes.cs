@@ -28,9 +28,6 @@ namespace Unity.Collections
 
         public static implicit operator FixedString64Bytes(string s) => new(s);
 
-        public static bool operator ==(FixedString64Bytes a, FixedString64Bytes b) => a.Equals(b);
-        public static bool operator !=(FixedString64Bytes a, FixedString64Bytes b) => !a.Equals(b);
-
         public bool Equals(FixedString64Bytes other)
         {
             ReadOnlySpan<byte> mine = _bytes, theirs = other._bytes;

@@ -38,8 +38,6 @@ namespace Unity.Collections
             return new NativeArray<T> { _store = new Store { Items = storage, Start = start }, _length = length };
         }
 
-        public bool IsCreated => _store != null && !_store.Disposed;
-
         public int Length => _length;
 
         public T this[int index]

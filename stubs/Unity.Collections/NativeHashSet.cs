@@ -20,8 +20,6 @@ namespace Unity.Collections
             _store = new Store { Items = new HashSet<T>(initialCapacity) };
         }
 
-        public bool IsCreated => _store != null && !_store.Disposed;
-
         /// <summary>False when the item was already in the set.</summary>
         public bool Add(T item) => Alive().Items.Add(item);
 

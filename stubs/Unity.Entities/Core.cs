@@ -31,10 +31,10 @@ namespace Unity.Entities
     }
 
     [Flags]
-    public enum EntityQueryOptions { Default = 0, IncludePrefab = 1, IncludeDisabledEntities = 2, FilterWriteGroup = 4, IgnoreComponentEnabledState = 8, IncludeSystems = 16 }
+    public enum EntityQueryOptions { IncludePrefab = 1, FilterWriteGroup = 4, IgnoreComponentEnabledState = 8 }
 
     [Flags]
-    public enum TransformUsageFlags { None = 0, Renderable = 1, Dynamic = 2, WorldSpace = 4, NonUniformScale = 8, ManualOverride = 16 }
+    public enum TransformUsageFlags { None = 0, Dynamic = 2, WorldSpace = 4 }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct, AllowMultiple = true)]
     public sealed class UpdateInGroupAttribute : Attribute

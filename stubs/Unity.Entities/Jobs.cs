@@ -51,12 +51,12 @@ namespace Unity.Entities
             return p;
         }
 
-        static JobHandle RunJob(object job, EntityQuery query, JobHandle dependsOn)
+        static JobHandle RunJob(object job, JobHandle dependsOn)
         {
             dependsOn.Complete();
             var plan = Plans.GetOrAdd(job.GetType(), Build);
-            var world = query?.World ?? SystemState.Current.World;
-            var entities = world.Store.Match(query?.Desc ?? plan.Desc);
+            var world = SystemState.Current.World;
+            var entities = world.Store.Match(plan.Desc);
             var args = new object[plan.Types.Length];
             for (int n = 0; n < entities.Count; n++)
             {
@@ -71,10 +71,8 @@ namespace Unity.Entities
             return default;
         }
 
-        public static JobHandle Schedule<T>(this T job, JobHandle dependsOn = default) where T : struct, IJobEntity => RunJob(job, null, dependsOn);
-        public static JobHandle Schedule<T>(this T job, EntityQuery query, JobHandle dependsOn = default) where T : struct, IJobEntity => RunJob(job, query, dependsOn);
-        public static JobHandle ScheduleParallel<T>(this T job, JobHandle dependsOn = default) where T : struct, IJobEntity => RunJob(job, null, dependsOn);
-        public static JobHandle ScheduleParallel<T>(this T job, EntityQuery query, JobHandle dependsOn = default) where T : struct, IJobEntity => RunJob(job, query, dependsOn);
+        public static JobHandle Schedule<T>(this T job, JobHandle dependsOn = default) where T : struct, IJobEntity => RunJob(job, dependsOn);
+        public static JobHandle ScheduleParallel<T>(this T job, JobHandle dependsOn = default) where T : struct, IJobEntity => RunJob(job, dependsOn);
     }
 
     public static class JobChunkExtensions
@@ -95,8 +93,6 @@ namespace Unity.Entities
             }
             return default;
         }
-
-        public static JobHandle Schedule<T>(this T job, EntityQuery query, JobHandle dependsOn = default) where T : struct, IJobChunk => ScheduleParallel(job, query, dependsOn);
     }
 
     public struct ComponentTypeHandle<T> where T : struct, IComponentData
@@ -140,7 +136,7 @@ namespace Unity.Entities
     {
         readonly Slot[] _slots;
         internal EnabledMask(Slot[] slots) { _slots = slots; }
-        public bool this[int entityIndexInChunk] { get => _slots[entityIndexInChunk].Enabled; set => _slots[entityIndexInChunk].Enabled = value; }
+        public bool this[int entityIndexInChunk] { set => _slots[entityIndexInChunk].Enabled = value; }
     }
 
     public struct ChunkEntityEnumerator

@@ -87,10 +87,8 @@ namespace Unity.Entities
         public EntityQueryBuilder WithAll<T1, T2>() => Add(Desc.All, typeof(T1), typeof(T2));
         public EntityQueryBuilder WithAll<T1, T2, T3>() => Add(Desc.All, typeof(T1), typeof(T2), typeof(T3));
         public EntityQueryBuilder WithDisabled<T1>() => Add(Desc.Disabled, typeof(T1));
-        public EntityQueryBuilder WithOptions(EntityQueryOptions options) { Desc.Options = options; return this; }
 
         public EntityQuery Build(ref SystemState state) => new(state.World, Desc);
-        public EntityQuery Build(EntityManager entityManager) => new(entityManager.World, Desc);
         /// <summary>The SystemAPI.QueryBuilder() form: builds for the system being created or updated.</summary>
         public EntityQuery Build() => new(SystemState.Current.World, Desc);
     }

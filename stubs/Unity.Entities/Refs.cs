@@ -24,8 +24,7 @@ namespace Unity.Entities
     {
         readonly Slot _slot;
         internal EnabledRefRW(Slot slot) { _slot = slot; }
-        public bool ValueRO => _slot.Enabled;
-        public bool ValueRW { get => _slot.Enabled; set => _slot.Enabled = value; }
+        public bool ValueRW { set => _slot.Enabled = value; }
     }
 
     /// <summary>A view of an entity's buffer: changes go straight to the stored list.</summary>
@@ -37,7 +36,6 @@ namespace Unity.Entities
         public bool IsEmpty => _list.Count == 0;
         public T this[int index] { get => _list[index]; set => _list[index] = value; }
         public int Add(T element) { _list.Add(element); return _list.Count - 1; }
-        public void RemoveAt(int index) => _list.RemoveAt(index);
         public void Clear() => _list.Clear();
         public List<T>.Enumerator GetEnumerator() => _list.GetEnumerator();
     }
@@ -48,7 +46,7 @@ namespace Unity.Entities
         internal ComponentLookup(World world) { _world = world; }
         Slot Find(Entity e) => _world.Store.Find(e, typeof(T));
         Slot Get(Entity e) => _world.Store.Get(e, typeof(T));
-        public T this[Entity entity] { get => (T)Get(entity).Value; set => Get(entity).Set(value); }
+        public T this[Entity entity] => (T)Get(entity).Value;
         public bool HasComponent(Entity entity) => Find(entity) != null;
         public bool TryGetComponent(Entity entity, out T component)
         {
@@ -57,7 +55,6 @@ namespace Unity.Entities
             return s != null;
         }
         public bool IsComponentEnabled(Entity entity) => Get(entity).Enabled;
-        public void SetComponentEnabled(Entity entity, bool value) => Get(entity).Enabled = value;
         public void Update(ref SystemState state) => _world = state.World;
     }
 

@@ -59,7 +59,6 @@ namespace Unity.Entities
         TSelf Add(List<Type> list, params Type[] types) { list.AddRange(types); return (TSelf)this; }
         public TSelf WithAll<A>() => Add(Desc.All, typeof(A));
         public TSelf WithAll<A, B>() => Add(Desc.All, typeof(A), typeof(B));
-        public TSelf WithDisabled<A>() => Add(Desc.Disabled, typeof(A));
         public TSelf WithOptions(EntityQueryOptions options) { Desc.Options = options; return (TSelf)this; }
 
         public IEnumerator<TItem> GetEnumerator()
@@ -95,7 +94,6 @@ namespace Unity.Entities
         static World W => SystemState.Current.World;
         static EntityQuery Of<T>() => new(W, new QueryDesc { All = { typeof(T) } });
 
-        public static TimeData Time => W.Time;
         public static QueryEnumerable<T1> Query<T1>() => new();
         public static QueryEnumerable<T1, T2> Query<T1, T2>() => new();
         public static EntityQueryBuilder QueryBuilder() => new(Collections.Allocator.Temp);

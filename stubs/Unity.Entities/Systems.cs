@@ -64,16 +64,11 @@ namespace Unity.Entities
     public abstract class ComponentSystemBase
     {
         internal SystemState State;
-        public World World => State.World;
         public EntityManager EntityManager => State.EntityManager;
-        public bool Enabled { get => State.Enabled; set => State.Enabled = value; }
         protected virtual void OnCreate() { }
         protected virtual void OnDestroy() { }
         protected abstract void OnUpdate();
         public void RequireForUpdate<T>() => State.RequireForUpdate<T>();
-        public void RequireForUpdate(EntityQuery query) => State.RequireForUpdate(query);
-        protected EntityQuery GetEntityQuery(params ComponentType[] types) => State.GetEntityQuery(types);
-        public void Update() => State.Update();
         internal void InvokeCreate() => OnCreate();
         internal void InvokeUpdate() => OnUpdate();
         internal void InvokeDestroy() => OnDestroy();

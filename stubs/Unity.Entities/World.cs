@@ -9,9 +9,8 @@ namespace Unity.Entities
 {
     public readonly struct TimeData
     {
-        public readonly double ElapsedTime;
         public readonly float DeltaTime;
-        public TimeData(double elapsedTime, float deltaTime) { ElapsedTime = elapsedTime; DeltaTime = deltaTime; }
+        public TimeData(float deltaTime) { DeltaTime = deltaTime; }
     }
 
     public readonly struct WorldUnmanaged
@@ -27,8 +26,7 @@ namespace Unity.Entities
         public static World DefaultGameObjectInjectionWorld { get; set; }
         internal readonly EntityStore Store = new();
         internal readonly List<SystemState> Systems = new();
-        public World(string name) { Name = name; }
-        public string Name { get; }
+        public World(string name) { }
         public bool IsCreated { get; private set; } = true;
         public EntityManager EntityManager => new(this);
         /// <summary>Taken from UnityEngine.Time at the start of each Update.</summary>
@@ -39,7 +37,7 @@ namespace Unity.Entities
 
         public void Update()
         {
-            Time = new TimeData(UnityEngine.Time.time, UnityEngine.Time.deltaTime);
+            Time = new TimeData(UnityEngine.Time.deltaTime);
             foreach (var root in RootGroups) GetExisting(root)?.Update();
         }
 

@@ -10,7 +10,6 @@ namespace Unity.Mathematics
         public float2(float x, float y) { this.x = x; this.y = y; }
 
         public static implicit operator float2(UnityEngine.Vector2 v) => new(v.x, v.y);
-        public static implicit operator UnityEngine.Vector2(float2 v) => new(v.x, v.y);
 
         public bool Equals(float2 o) => x == o.x && y == o.y;
         public override bool Equals(object o) => o is float2 f && Equals(f);

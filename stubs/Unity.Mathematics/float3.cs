@@ -15,9 +15,7 @@ namespace Unity.Mathematics
         public static float3 operator +(float3 a, float3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
         public static float3 operator -(float3 a, float3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
         public static float3 operator -(float3 a) => new(-a.x, -a.y, -a.z);
-        public static float3 operator *(float3 a, float3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
         public static float3 operator *(float3 a, float b) => new(a.x * b, a.y * b, a.z * b);
-        public static float3 operator *(float a, float3 b) => b * a;
         public static float3 operator /(float3 a, float b) => new(a.x / b, a.y / b, a.z / b);
 
         public static implicit operator float3(UnityEngine.Vector3 v) => new(v.x, v.y, v.z);

@@ -26,8 +26,6 @@ namespace Unity.Mathematics
 
         public float4x4(float4 c0, float4 c1, float4 c2, float4 c3) { this.c0 = c0; this.c1 = c1; this.c2 = c2; this.c3 = c3; }
 
-        public static readonly float4x4 identity = new(new(1, 0, 0, 0), new(0, 1, 0, 0), new(0, 0, 1, 0), new(0, 0, 0, 1));
-
         /// <summary>Translation * rotation * scale, as a transform matrix.</summary>
         public static float4x4 TRS(float3 translation, quaternion rotation, float3 scale)
         {

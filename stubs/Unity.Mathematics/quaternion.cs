@@ -9,7 +9,6 @@ namespace Unity.Mathematics
         public float4 value;
 
         public quaternion(float x, float y, float z, float w) { value = new float4(x, y, z, w); }
-        public quaternion(float4 value) { this.value = value; }
 
         /// <summary>The rotation held by a transform matrix (its scale divided out).</summary>
         public quaternion(float4x4 m)

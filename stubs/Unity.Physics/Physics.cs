@@ -8,10 +8,7 @@ using Unity.Mathematics;
 
 namespace Unity.Physics
 {
-    public struct PhysicsVelocity : IComponentData
-    {
-        public float3 Linear;
-    }
+    public struct PhysicsVelocity : IComponentData { }
 
     public struct MassProperties
     {
@@ -29,7 +26,6 @@ namespace Unity.Physics
         public uint BelongsTo;
         public uint CollidesWith;
         public int GroupIndex;
-        public static readonly CollisionFilter Default = new() { BelongsTo = ~0u, CollidesWith = ~0u };
 
         /// <summary>A shared non-zero group decides alone (positive: always, negative: never); else the masks, both ways.</summary>
         public static bool IsCollisionEnabled(CollisionFilter a, CollisionFilter b)
@@ -37,7 +33,7 @@ namespace Unity.Physics
                 : (a.BelongsTo & b.CollidesWith) != 0 && (b.BelongsTo & a.CollidesWith) != 0;
     }
 
-    public enum CollisionResponsePolicy : byte { Collide, RaiseTriggerEvents, CollideRaiseCollisionEvents, None }
+    public enum CollisionResponsePolicy : byte { RaiseTriggerEvents = 1 }
 
     public struct Material
     {

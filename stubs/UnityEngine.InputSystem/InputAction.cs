@@ -93,21 +93,19 @@ namespace UnityEngine.InputSystem
         private void Raise(Action<CallbackContext> handlers, InputActionPhase p, object value)
         {
             phase = p;
-            handlers?.Invoke(new CallbackContext(this, p, value));
+            handlers?.Invoke(new CallbackContext(p, value));
         }
 
         public readonly struct CallbackContext
         {
             private readonly object m_Value;
 
-            internal CallbackContext(InputAction action, InputActionPhase phase, object value)
+            internal CallbackContext(InputActionPhase phase, object value)
             {
-                this.action = action;
                 this.phase = phase;
                 m_Value = value;
             }
 
-            public InputAction action { get; }
             public InputActionPhase phase { get; }
             public bool started => phase == InputActionPhase.Started;
             public bool performed => phase == InputActionPhase.Performed;
@@ -125,7 +123,6 @@ namespace UnityEngine.InputSystem
 
         public string name { get; }
         public bool enabled { get; private set; }
-        public IReadOnlyList<InputAction> actions => m_Actions;
 
         // Stand-in API (the generated class builds its maps with it).
         public InputAction AddAction(string name, InputActionType type = InputActionType.Value, string binding = null)

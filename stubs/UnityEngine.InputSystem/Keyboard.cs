@@ -2,7 +2,7 @@
 // drivable with Keyboard.current.Press(Key)/Release(Key) (stand-in API).
 namespace UnityEngine.InputSystem
 {
-    public enum Key { None = 0, F3 = 96 }
+    public enum Key { F3 = 96 }
 
     public sealed class KeyControl
     {

@@ -25,7 +25,8 @@ namespace UnityEngine.UIElements
     {
         private T _value;
 
-        public string label { get; set; }
+        // Set from UXML (label="..."), read by nothing here.
+        public string label { set { } }
 
         // As in Unity, a change is announced (ChangeEvent, bubbling) only while the field is on a panel.
         public virtual T value
@@ -34,9 +35,8 @@ namespace UnityEngine.UIElements
             set
             {
                 if (EqualityComparer<T>.Default.Equals(_value, value)) return;
-                T previous = _value;
                 _value = value;
-                if (panel != null) SendEvent(new ChangeEvent<T> { previousValue = previous, newValue = value });
+                if (panel != null) SendEvent(new ChangeEvent<T> { newValue = value });
             }
         }
 

@@ -26,7 +26,6 @@ namespace UnityEngine.UIElements
     {
         int pointerId { get; }
         int button { get; }
-        Vector3 position { get; }
     }
 
     public abstract class PointerEventBase<T> : EventBase<T>, IPointerEvent where T : PointerEventBase<T>, new()
@@ -45,7 +44,6 @@ namespace UnityEngine.UIElements
 
     public sealed class ChangeEvent<T> : EventBase<ChangeEvent<T>>
     {
-        public T previousValue { get; set; }
         public T newValue { get; set; }
     }
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.UIElements
 {
-    public enum MouseButton { LeftMouse, RightMouse, MiddleMouse }
+    public enum MouseButton { LeftMouse, RightMouse }
 
     public struct ManipulatorActivationFilter
     {

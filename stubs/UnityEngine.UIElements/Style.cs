@@ -8,10 +8,10 @@ namespace UnityEngine.UIElements
     public interface IStyle
     {
         StyleFloat flexGrow { get; set; }
-        StyleFloat flexShrink { get; set; }
+        StyleFloat flexShrink { set; }
         StyleLength width { get; set; }
-        StyleLength height { get; set; }
-        StyleFloat opacity { get; set; }
+        StyleLength height { set; }
+        StyleFloat opacity { set; }
         StyleEnum<DisplayStyle> display { get; set; }
         StyleScale scale { get; set; }
         StyleTranslate translate { get; set; }
@@ -26,10 +26,11 @@ namespace UnityEngine.UIElements
 
     internal sealed class InlineStyle : IStyle, IResolvedStyle
     {
+        // flexShrink and height are set by the game and read by nothing here (no layout runs).
         public StyleFloat flexGrow { get; set; }
-        public StyleFloat flexShrink { get; set; }
+        public StyleFloat flexShrink { set { } }
         public StyleLength width { get; set; }
-        public StyleLength height { get; set; }
+        public StyleLength height { set { } }
         public StyleFloat opacity { get; set; }
         public StyleEnum<DisplayStyle> display { get; set; }
         public StyleScale scale { get; set; }
@@ -41,37 +42,36 @@ namespace UnityEngine.UIElements
 
     public struct StyleFloat
     {
-        public float value { get; set; }
-        public StyleKeyword keyword { get; set; }
+        public float value { get; }
+        public StyleKeyword keyword { get; }
         public StyleFloat(float v) { value = v; keyword = StyleKeyword.Undefined; }
         public static implicit operator StyleFloat(float v) => new(v);
     }
 
     public struct StyleLength
     {
-        public Length value { get; set; }
+        public Length value { get; }
         public StyleLength(Length v) => value = v;
         public static implicit operator StyleLength(Length v) => new(v);
-        public static implicit operator StyleLength(float v) => new(v);
     }
 
     public struct StyleEnum<T> where T : struct
     {
-        public T value { get; set; }
+        public T value { get; }
         public StyleEnum(T v) => value = v;
         public static implicit operator StyleEnum<T>(T v) => new(v);
     }
 
     public struct StyleScale
     {
-        public Scale value { get; set; }
+        public Scale value { get; }
         public StyleScale(Scale v) => value = v;
         public static implicit operator StyleScale(Scale v) => new(v);
     }
 
     public struct StyleTranslate
     {
-        public Translate value { get; set; }
+        public Translate value { get; }
         public StyleTranslate(Translate v) => value = v;
         public static implicit operator StyleTranslate(Translate v) => new(v);
     }
@@ -87,7 +87,7 @@ namespace UnityEngine.UIElements
 
     public struct Scale
     {
-        public Vector3 value { get; set; }
+        public Vector3 value { get; }
         public Scale(Vector3 scale) => value = scale;
     }
 

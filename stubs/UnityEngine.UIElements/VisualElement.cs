@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.UIElements
 {
-    public enum PickingMode { Position, Ignore }
+    public enum PickingMode { Ignore = 1 }
 
     public class VisualElement
     {

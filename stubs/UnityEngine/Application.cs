@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application: the data folder (a machine setting) and the platform.
+// Stand-in for UnityEngine.Application: the data folder and the platform.
 using System;
 using System.IO;
 
@@ -13,12 +13,12 @@ namespace UnityEngine
     {
         private static string s_DataPath;
 
-        // TORNEMEX_DATA if set, else <temp>/TorneMex/data; tests may override it with SetPersistentDataPath.
+        // <temp>/TorneMex/data unless SetPersistentDataPath has given another folder (tests and the example do).
         public static string persistentDataPath
         {
             get
             {
-                string path = s_DataPath ?? Environment.GetEnvironmentVariable("TORNEMEX_DATA");
+                string path = s_DataPath;
                 if (string.IsNullOrEmpty(path)) path = Path.Combine(Path.GetTempPath(), "TorneMex", "data");
                 Directory.CreateDirectory(path);
                 return path;

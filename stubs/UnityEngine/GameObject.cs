@@ -31,7 +31,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)m_Components[0];
-        public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy => !IsPrefabAsset && ActiveInTree;

@@ -22,9 +22,9 @@ namespace UnityEngine
     [Serializable]
     public class Gradient
     {
-        public GradientColorKey[] colorKeys { get; set; } =
+        public GradientColorKey[] colorKeys { get; } =
             { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
-        public GradientAlphaKey[] alphaKeys { get; set; } =
+        public GradientAlphaKey[] alphaKeys { get; } =
             { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 
         public Color Evaluate(float time)

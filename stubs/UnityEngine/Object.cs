@@ -37,22 +37,17 @@ namespace UnityEngine
         public override int GetHashCode() => m_InstanceID;
         public override string ToString() => $"{name} ({GetType().Name})";
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent);
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, null);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Clone(original, null, (position, rotation));
-
-        private static Object Clone(Object original, Transform parent, (Vector3, Quaternion)? pose)
+        private static Object Clone(Object original, Transform parent)
         {
             if (!IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             switch (original)
             {
                 case GameObject go:
-                    return ObjectCloner.CloneGameObject(go, parent, pose);
+                    return ObjectCloner.CloneGameObject(go, parent);
                 case Component c:
-                    GameObject clone = ObjectCloner.CloneGameObject(c.gameObject, parent, pose);
+                    GameObject clone = ObjectCloner.CloneGameObject(c.gameObject, parent);
                     return clone.GetComponentAtIndex(c.gameObject.IndexOfComponent(c));
                 case ScriptableObject so:
                     return ObjectCloner.CloneScriptableObject(so);
@@ -88,5 +83,5 @@ namespace UnityEngine
     }
 
     public enum FindObjectsInactive { Exclude, Include }
-    public enum FindObjectsSortMode { None, InstanceID }
+    public enum FindObjectsSortMode { None }
 }

@@ -10,7 +10,7 @@ namespace UnityEngine
     internal static class ObjectCloner
     {
         // Under a parent the copy keeps the original's local pose, as Instantiate(original, parent) does.
-        internal static GameObject CloneGameObject(GameObject original, Transform parent, (Vector3 pos, Quaternion rot)? pose)
+        internal static GameObject CloneGameObject(GameObject original, Transform parent)
         {
             var map = new Dictionary<Object, Object>();
             var pairs = new List<(Component from, Component to)>();
@@ -25,7 +25,6 @@ namespace UnityEngine
                 root.transform.m_Parent = parent;
                 parent.m_Children.Add(root.transform);
             }
-            if (pose is { } p) root.transform.SetPositionAndRotation(p.pos, p.rot);
 
             var before = ObjectRegistry.CaptureActive(root);
             root.m_ActiveSelf = original.m_ActiveSelf;

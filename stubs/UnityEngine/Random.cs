@@ -9,14 +9,9 @@ namespace UnityEngine
 
         public static void InitState(int seed) => s_Rng = new System.Random(seed);
 
-        // [0, 1).
-        public static float value => (float)s_Rng.NextDouble();
-
-        // Max exclusive for ints; inclusive for floats.
+        // Max exclusive.
         public static int Range(int minInclusive, int maxExclusive) =>
             maxExclusive > minInclusive ? s_Rng.Next(minInclusive, maxExclusive) : minInclusive;
-
-        public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * value;
 
         public static Vector2 insideUnitCircle
         {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's rendering components: plain holders that keep what the game sets on them.
+// Stand-in for UnityEngine's rendering components: plain holders that keep what the game sets on them and reads back.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -37,9 +37,7 @@ namespace UnityEngine
     {
         private readonly Dictionary<int, Vector4> m_Values = new();
 
-        public Material(Shader shader) { this.shader = shader; name = shader?.name; }
-
-        public Shader shader { get; set; }
+        public Material(Shader shader) { name = shader?.name; }
 
         // A property exists once it has been given a value (there is no shader source to read).
         public bool HasProperty(int nameID) => m_Values.ContainsKey(nameID);
@@ -85,13 +83,14 @@ namespace UnityEngine
         public Font(string name) { this.name = name; }
     }
 
-    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
+    public enum AnimatorCullingMode { CullCompletely = 2 }
 
     public sealed class Animator : Behaviour
     {
         private readonly Dictionary<int, float> m_Floats = new();
 
-        public AnimatorCullingMode cullingMode { get; set; }
+        // Set by the game, read by nothing here.
+        public AnimatorCullingMode cullingMode { set { } }
 
         public static int StringToHash(string name) => Shader.PropertyToID("anim:" + name);
 
@@ -102,7 +101,7 @@ namespace UnityEngine
         public void Rebind() => m_Floats.Clear();
     }
 
-    public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
+    public enum ParticleSystemStopBehavior { StopEmitting = 1 }
 
     // No particles are simulated: a system is alive while it plays.
     public sealed class ParticleSystem : Component

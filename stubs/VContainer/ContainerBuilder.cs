@@ -7,7 +7,6 @@ namespace VContainer
     public interface IContainerBuilder
     {
         RegistrationBuilder Register(RegistrationBuilder registration);
-        IObjectResolver Build();
     }
 
     public sealed class ContainerBuilder : IContainerBuilder

@@ -25,21 +25,11 @@ namespace UnityEngine.Pool
             m_MaxSize = maxSize;
         }
 
-        public int CountAll { get; private set; }
         public int CountInactive => m_Stack.Count;
 
         public T Get()
         {
-            T item;
-            if (m_Stack.Count == 0)
-            {
-                item = m_Create();
-                CountAll++;
-            }
-            else
-            {
-                item = m_Stack.Pop();
-            }
+            T item = m_Stack.Count == 0 ? m_Create() : m_Stack.Pop();
             m_OnGet?.Invoke(item);
             return item;
         }
@@ -51,22 +41,14 @@ namespace UnityEngine.Pool
             if (m_CollectionCheck && m_Stack.Contains(element))
                 throw new InvalidOperationException("Trying to release an object that has already been released to the pool.");
             m_OnRelease?.Invoke(element);
-            if (CountInactive < m_MaxSize)
-            {
-                m_Stack.Push(element);
-            }
-            else
-            {
-                CountAll--;
-                m_OnDestroy?.Invoke(element);
-            }
+            if (CountInactive < m_MaxSize) m_Stack.Push(element);
+            else m_OnDestroy?.Invoke(element);
         }
 
         public void Clear()
         {
             if (m_OnDestroy != null)
                 foreach (T item in m_Stack) m_OnDestroy(item);
-            CountAll -= m_Stack.Count;
             m_Stack.Clear();
         }
 
@@ -87,8 +69,6 @@ namespace UnityEngine.Pool
     {
         private static readonly ObjectPool<List<T>> s_Pool = new(() => new List<T>(), actionOnRelease: l => l.Clear());
 
-        public static List<T> Get() => s_Pool.Get();
         public static PooledObject<List<T>> Get(out List<T> value) => s_Pool.Get(out value);
-        public static void Release(List<T> toRelease) => s_Pool.Release(toRelease);
     }
 }
