@@ -37,6 +37,20 @@ namespace Unity.Entities
         public void SetComponentEnabled<T>(Entity entity, bool enabled) where T : struct, IEnableableComponent
             => Context.World.EntityManager.SetComponentEnabled<T>(entity, enabled);
 
+        /// <summary>Hands a blob made in the bake to the bake's store, which keys blobs by content: a blob equal to one
+        /// already stored is disposed and the stored one is shared.</summary>
+        public void AddBlobAsset<T>(ref BlobAssetReference<T> blobAssetReference, out Hash128 objectHash) where T : unmanaged
+        {
+            object content = blobAssetReference.Value;
+            objectHash = new Hash128((ulong)content.GetHashCode(), 0);
+            if (Context.Blobs.TryGetValue(content, out object stored))
+            {
+                blobAssetReference.Dispose();
+                blobAssetReference = (BlobAssetReference<T>)stored;
+            }
+            else Context.Blobs[content] = blobAssetReference;
+        }
+
         /// <summary>Unity re-bakes when a dependency changes; this bake runs once, so there is nothing to record.</summary>
         public void DependsOn<T>(T dependency) where T : UnityEngine.Object { }
     }
@@ -44,6 +58,7 @@ namespace Unity.Entities
     public sealed class Baking
     {
         internal readonly World World;
+        internal readonly Dictionary<object, object> Blobs = new();
         readonly Dictionary<GameObject, (Entity entity, TransformUsageFlags flags)> _map = new();
         readonly HashSet<GameObject> _scene = new(), _baked = new();
         readonly Queue<GameObject> _pending = new();

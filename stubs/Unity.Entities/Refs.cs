@@ -46,7 +46,7 @@ namespace Unity.Entities
         internal ComponentLookup(World world) { _world = world; }
         Slot Find(Entity e) => _world.Store.Find(e, typeof(T));
         Slot Get(Entity e) => _world.Store.Get(e, typeof(T));
-        public T this[Entity entity] => (T)Get(entity).Value;
+        public T this[Entity entity] { get => (T)Get(entity).Value; set => Get(entity).Value = value; }
         public bool HasComponent(Entity entity) => Find(entity) != null;
         public bool TryGetComponent(Entity entity, out T component)
         {

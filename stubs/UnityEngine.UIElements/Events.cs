@@ -40,6 +40,7 @@ namespace UnityEngine.UIElements
     public sealed class PointerUpEvent : PointerEventBase<PointerUpEvent> { }
     public sealed class PointerCancelEvent : PointerEventBase<PointerCancelEvent> { }
     public sealed class ClickEvent : EventBase<ClickEvent> { }
+    public sealed class AttachToPanelEvent : EventBase<AttachToPanelEvent> { }
     public sealed class DetachFromPanelEvent : EventBase<DetachFromPanelEvent> { }
 
     public sealed class ChangeEvent<T> : EventBase<ChangeEvent<T>>

@@ -112,6 +112,7 @@ namespace UnityEngine.UIElements
             if (panel == newPanel) return;
             if (panel != null) Invoke(new DetachFromPanelEvent());
             panel = newPanel;
+            if (panel != null) Invoke(new AttachToPanelEvent());
             foreach (VisualElement child in _children.ToArray()) child.SetPanel(newPanel);
         }
 

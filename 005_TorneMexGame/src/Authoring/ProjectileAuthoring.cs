@@ -46,9 +46,13 @@ namespace TorneMex.Game.Authoring
 					Radius = authoring._colliderRadius
 				};
 
+				// Registered with the baker, which tracks and disposes the blob across rebakes.
+				var collider = Unity.Physics.SphereCollider.Create(sphereGeo, filter, material);
+				AddBlobAsset(ref collider, out _);
+
 				AddComponent(entity, new PhysicsCollider
 				{
-					Value = Unity.Physics.SphereCollider.Create(sphereGeo, filter, material)
+					Value = collider
 				});
 
 				AddComponent(entity, new PhysicsVelocity());

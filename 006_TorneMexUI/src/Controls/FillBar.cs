@@ -27,6 +27,8 @@ namespace TorneMex.UI.Controls
 
             track.Add(_fill);
             Add(track);
+            // The fill starts at the default progress of zero rather than at its full scale.
+            ApplyProgressScale();
         }
 
         [UxmlAttribute]

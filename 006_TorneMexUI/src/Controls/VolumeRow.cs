@@ -36,9 +36,10 @@ namespace TorneMex.UI.Controls
             // Setting value in the initializer fires before the callback exists, so the readout is
             // filled by hand here.
             SyncValueLabel(_slider.value);
-            // Unregisters once on detach; reattaching the same instance leaves the readout no
-            // longer updating.
+            // Unregisters on detach and registers again on attach, so a reattached row keeps its
+            // readout updating.
             RegisterCallback<DetachFromPanelEvent>(OnDetachedFromPanel);
+            RegisterCallback<AttachToPanelEvent>(OnAttachedToPanel);
         }
 
         [UxmlAttribute("label")]
@@ -72,6 +73,12 @@ namespace TorneMex.UI.Controls
                 // here too.
                 SyncValueLabel(_slider.value);
             }
+        }
+
+        private void OnAttachedToPanel(AttachToPanelEvent _)
+        {
+            _slider.RegisterValueChangedCallback(OnSliderChanged);
+            RegisterCallback<DetachFromPanelEvent>(OnDetachedFromPanel);
         }
 
         private void OnDetachedFromPanel(DetachFromPanelEvent _)

@@ -47,12 +47,19 @@ namespace TorneMex.Tests.ECS
             var body = new PhysicsCollider { Value = Unity.Physics.SphereCollider.Create(
                 new SphereGeometry { Radius = 0.5f }, new CollisionFilter { BelongsTo = 1u, CollidesWith = ~0u }, Unity.Physics.Material.Default) };
             s.Em.AddComponentData(s.Player, body);
+            Entity Body(float3 at)
+            {
+                var e = s.Em.CreateEntity();
+                s.Em.AddComponentData(e, Unity.Transforms.LocalTransform.FromPosition(at));
+                s.Em.AddComponentData(e, body);
+                return e;
+            }
+            // A second hitbox of the player where the shot lands: one projectile still hits once.
+            s.Em.AddComponentData(Body(float3.zero), new TorneMex.ECS.Components.Player.PlayerHitboxTag());
             var shot = Fire(s, new float3(2f, 0f, 0f), new float3(-1f, 0f, 0f), 4f, 10f, 7f);
             // A projectile inside some other body on layer 0 (not the player hitbox) is not a hit.
             var other = Fire(s, new float3(20f, 0f, 0f), float3.zero, 0f, 10f, 7f);
-            var wall = s.Em.CreateEntity();
-            s.Em.AddComponentData(wall, Unity.Transforms.LocalTransform.FromPosition(new float3(20.2f, 0f, 0f)));
-            s.Em.AddComponentData(wall, body);
+            Body(new float3(20.2f, 0f, 0f));
             s.Step(2, 0.25f);
             Assert.True(s.Em.Exists(shot));
             Assert.Equal(100f, s.Get<HealthData>(s.Player).Current);

@@ -112,7 +112,7 @@ namespace TorneMex.Tests.UI
         }
 
         [Fact]
-        public void VolumeRow_readout_follows_its_value_truncated_until_detached()
+        public void VolumeRow_readout_follows_its_value_truncated_and_after_a_reattach()
         {
             var row = new VolumeRow { Id = "sfx" };
             _root.Add(row);
@@ -125,7 +125,7 @@ namespace TorneMex.Tests.UI
             row.RemoveFromHierarchy();
             _root.Add(row);
             row.Q<Slider>().value = 0.5f;
-            Assert.Equal("100%", readout.text);
+            Assert.Equal("50%", readout.text);
             row.Id = "";
             Assert.Equal("", readout.name);
         }

@@ -30,7 +30,7 @@ namespace TorneMex.ECS.Systems.Projectile
             _pendingDamageLookup       = state.GetBufferLookup<PendingDamage>(false);
             _enemyProjectileTagLookup  = state.GetComponentLookup<EnemyProjectileTag>(true);
             _playerHitboxTagLookup     = state.GetComponentLookup<PlayerHitboxTag>(true);
-            _projectileDamageLookup    = state.GetComponentLookup<ProjectileDamageData>(true);
+            _projectileDamageLookup    = state.GetComponentLookup<ProjectileDamageData>(false);
         }
 
         [BurstCompile]
@@ -68,7 +68,7 @@ namespace TorneMex.ECS.Systems.Projectile
     {
         [ReadOnly] public ComponentLookup<EnemyProjectileTag> EnemyProjectileTagLookup;
         [ReadOnly] public ComponentLookup<PlayerHitboxTag>    PlayerHitboxTagLookup;
-        [ReadOnly] public ComponentLookup<ProjectileDamageData> ProjectileDamageLookup;
+        public ComponentLookup<ProjectileDamageData> ProjectileDamageLookup;
 
         public BufferLookup<PendingDamage> PendingDamageLookup;
 
@@ -93,8 +93,9 @@ namespace TorneMex.ECS.Systems.Projectile
                 buffer.Add(new PendingDamage { Amount = ProjectileDamageLookup[projectileEntity].Amount });
             }
 
-            // Deferred to end of simulation; if one projectile reports several trigger pairs this
-            // frame, each adds damage before destruction.
+            // Destruction is deferred to end of simulation, so the damage is spent here: further
+            // trigger pairs of this projectile before then (more hitboxes, more physics steps) add none.
+            ProjectileDamageLookup[projectileEntity] = default;
             Ecb.DestroyEntity(projectileEntity);
         }
 

@@ -26,8 +26,15 @@ namespace TorneMex.UI.Core.Screens
             // The enter class must be applied for one frame before removal so the style system
             // sees a change and runs the transition back to the resting style.
             target.AddToClassList(EnterClass);
-            await UniTask.NextFrame(ct);
-            target.RemoveFromClassList(EnterClass);
+            try
+            {
+                await UniTask.NextFrame(ct);
+            }
+            finally
+            {
+                // Removed on cancellation too, so the screen is never left in its faded-in-from style.
+                target.RemoveFromClassList(EnterClass);
+            }
             // Awaited after removal so the caller resumes only once the fade-in has had its full
             // duration.
             await Wait(ct);
@@ -36,8 +43,14 @@ namespace TorneMex.UI.Core.Screens
         public async UniTask PlayOutAsync(VisualElement target, CancellationToken ct)
         {
             target.AddToClassList(ExitClass);
-            await Wait(ct);
-            target.RemoveFromClassList(ExitClass);
+            try
+            {
+                await Wait(ct);
+            }
+            finally
+            {
+                target.RemoveFromClassList(ExitClass);
+            }
         }
 
         /// <summary>
