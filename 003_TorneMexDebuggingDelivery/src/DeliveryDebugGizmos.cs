@@ -250,7 +250,7 @@ namespace TorneMex.Debugging.Delivery
                 Vector3 fwdEnd = origin + (Vector3)(unit * e.Length);
                 // With HalfWidth 0 both long edges fall on the center line and the near and far
                 // edges shrink to points.
-                Vector3 halfWidthEdge = (Vector3)(perp * e.HalfWidth);
+                Vector3 halfWidthEdge = perp * e.HalfWidth;
 
                 // Rectangle outline of the corridor (left, right, near edge,
                 // far edge) plus the center line.
@@ -263,7 +263,7 @@ namespace TorneMex.Debugging.Delivery
                 Gizmos.DrawLine(nearRight, farRight);
                 Gizmos.DrawLine(nearLeft, nearRight);
                 Gizmos.DrawLine(farLeft, farRight);
-                Gizmos.DrawLine(origin, origin + (Vector3)(unit * e.Length));
+                Gizmos.DrawLine(origin, fwdEnd);
             }
         }
 
