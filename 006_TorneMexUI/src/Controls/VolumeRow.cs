@@ -7,7 +7,7 @@ namespace TorneMex.UI.Controls
     {
         private readonly Label _label;
         private readonly Slider _slider;
-        private readonly Label _value;
+        private readonly Label _valueLabel;
 
         private string _id = "";
 
@@ -28,9 +28,9 @@ namespace TorneMex.UI.Controls
             _slider.RegisterValueChangedCallback(OnSliderChanged);
             control.Add(_slider);
 
-            _value = new Label();
-            _value.AddToClassList("dmh-slider__value");
-            control.Add(_value);
+            _valueLabel = new Label();
+            _valueLabel.AddToClassList("dmh-slider__value");
+            control.Add(_valueLabel);
 
             Add(control);
             // Setting value in the initializer fires before the callback exists, so the readout is
@@ -58,7 +58,7 @@ namespace TorneMex.UI.Controls
                 _id = value ?? "";
                 // An empty id clears both names rather than producing "slider-" or "label--value".
                 _slider.name = string.IsNullOrEmpty(_id) ? "" : "slider-" + _id;
-                _value.name = string.IsNullOrEmpty(_id) ? "" : "label-" + _id + "-value";
+                _valueLabel.name = string.IsNullOrEmpty(_id) ? "" : "label-" + _id + "-value";
             }
         }
 
@@ -92,6 +92,6 @@ namespace TorneMex.UI.Controls
         /// <summary>
         /// Truncates toward zero, so 0.999 shows 99% and only exactly 1 shows 100%.
         /// </summary>
-        private void SyncValueLabel(float v) => _value.text = $"{(int)(v * 100f)}%";
+        private void SyncValueLabel(float v) => _valueLabel.text = $"{(int)(v * 100f)}%";
     }
 }
