@@ -7,7 +7,7 @@ namespace TorneMex.Core.Save.Data
     public sealed class SaveFileEnvelope
     {
         [JsonProperty("version")]
-        public int Version { get; set; } = 3;
+        public int Version { get; set; } = SaveMigrator.CurrentEnvelopeVersion;
         [JsonProperty("modules")]
         public List<SaveModuleEntry> Modules { get; set; } = new List<SaveModuleEntry>();
     }

@@ -336,7 +336,7 @@ namespace TorneMex.Core.Save.Services
         {
             // Envelope format version written into every file; the migrator upgrades older files
             // to this shape on load.
-            var envelope = new SaveFileEnvelope { Version = 3 };
+            var envelope = new SaveFileEnvelope { Version = SaveMigrator.CurrentEnvelopeVersion };
             foreach (ISaveModule module in _modules)
             {
                 envelope.Modules.Add(new SaveModuleEntry
