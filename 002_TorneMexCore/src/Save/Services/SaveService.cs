@@ -241,7 +241,7 @@ namespace TorneMex.Core.Save.Services
                 throw new SaveServiceException(
                     slot,
                     nameof(LoadAsync),
-                    $"Save and backup unreadable.",
+                    "Save and backup unreadable.",
                     null);
             }
             catch (OperationCanceledException)
