@@ -93,8 +93,8 @@ namespace TorneMex.Game.DI
             // Wraps an existing singleton instead of letting the container construct one, so both
             // scopes share the same loader.
             builder.Register<ISceneLoader>(_ => SceneLoader.Instance, Lifetime.Singleton);
-            // The number is passed straight to the save system; its meaning is defined there.
-            builder.AddSaveSystem(60f);
+            // Auto-saves at the save system's default interval.
+            builder.AddSaveSystem(SaveCompositionExtensions.DefaultAutoSaveSeconds);
 
             // Each extension registers one subsystem and reads its assets from this scope.
             builder.RegisterPooling(this);
