@@ -1,4 +1,5 @@
 using TorneMex.ECS.Components.Projectile;
+using TorneMex.ECS.Components.Shared;
 using Unity.Entities;
 using Unity.Mathematics;
 using Unity.Physics;
@@ -30,8 +31,8 @@ namespace TorneMex.Game.Authoring
 				// Physics: kinematic trigger sphere
 				var filter = new CollisionFilter
 				{
-					BelongsTo = 1u << 1,
-					CollidesWith = 1u << 0,
+					BelongsTo = PhysicsLayers.Projectile,
+					CollidesWith = PhysicsLayers.Player,
 					GroupIndex = 0
 				};
 
