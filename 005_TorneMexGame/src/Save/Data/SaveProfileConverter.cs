@@ -125,7 +125,7 @@ namespace TorneMex.Game.Save.Data
             if (profile == null) throw new ArgumentNullException(nameof(profile));
 
             var envelope = new SaveFileEnvelope {
-                Version = 3,
+                Version = SaveMigrator.CurrentEnvelopeVersion,
                 Modules = new List<SaveModuleEntry> {
                     Module(MetaCurrencyId, new MetaCurrencyModule.MetaCurrencyData {
                         Gold = profile.Gold
