@@ -44,7 +44,7 @@ namespace TorneMex.Game.Spawning {
             var timer = EntityManager.GetComponentData<SpawnTimerData>(Singleton);
             // The Unity null check on the curve asset means a missing curve yields no time scaling
             // instead of an exception.
-            ScalingParams? current = _scalingCurve ? _scalingCurve.Evaluate(timer.ElapsedTime) : (ScalingParams?)null;
+            ScalingParams? current = _scalingCurve ? _scalingCurve.Evaluate(timer.ElapsedTime) : null;
             var composed = Compose(_baseScaling, current);
 
             var buffer = EntityManager.GetBuffer<PendingSpawn>(Singleton);
