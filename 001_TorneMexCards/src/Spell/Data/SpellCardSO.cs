@@ -22,23 +22,23 @@ namespace TorneMex.Cards.Spell.Data
 
         [CreateProperty]
         [field: SerializeField]
-        public new string CardName { get; private set; } = "Unnamed Card";
+        public string CardName { get; private set; } = "Unnamed Card";
 
         [CreateProperty]
         [field: SerializeField, TextArea]
-        public new string Description { get; private set; } = "";
+        public string Description { get; private set; } = "";
 
         [field: SerializeField, TextArea(2, 5)]
         [field: Tooltip("Flavor text shown in the compendium detail panel when discovered.")]
-        public new string Lore { get; private set; } = "";
+        public string Lore { get; private set; } = "";
 
         [field: SerializeField]
         [field: Tooltip("Hint shown on the locked silhouette tile.")]
-        public new string UnlockHint { get; private set; } = "—";
+        public string UnlockHint { get; private set; } = "—";
 
         [field: SerializeField]
         [field: Tooltip("Where the card was first encountered. Free-form display string.")]
-        public new string FirstFoundLabel { get; private set; } = "Wave —";
+        public string FirstFoundLabel { get; private set; } = "Wave —";
 
         [field: SerializeField]
         [field: Tooltip("If true, the card is unlocked from a fresh save (no run required).")]
