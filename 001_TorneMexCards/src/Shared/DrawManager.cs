@@ -21,10 +21,10 @@ namespace TorneMex.Cards.Shared
     {
         private SignalBus _bus;
         private DrawConfig _config;
-        private PokerDeck _poker;
+        private PokerDeck _pokerDeck;
         private PokerHand _pokerHand;
         private SpellHand _spellHand;
-        private SpellDeck _spells;
+        private SpellDeck _spellDeck;
         private CancellationTokenSource _cts;
 
         /// <summary>
@@ -67,13 +67,13 @@ namespace TorneMex.Cards.Shared
             _spellHand = spellHand;
             _pokerHand = pokerHand;
             _config = config;
-            _spells = spellDeck;
-            _poker = pokerDeck;
+            _spellDeck = spellDeck;
+            _pokerDeck = pokerDeck;
 
             // Both decks are shuffled here on injection, so draws start from a fresh order each
             // time.
-            _spells.Initialize();
-            _poker.Initialize();
+            _spellDeck.Initialize();
+            _pokerDeck.Initialize();
         }
 
         private static async UniTaskVoid DrawLoop(float interval, System.Action draw, CancellationToken ct)
@@ -97,7 +97,7 @@ namespace TorneMex.Cards.Shared
         /// </summary>
         private void DrawSpell()
         {
-            if (_spellHand.IsFull || !_spells.TryDraw(out var card))
+            if (_spellHand.IsFull || !_spellDeck.TryDraw(out var card))
                 return;
 
             _spellHand.Add(card);
@@ -110,7 +110,7 @@ namespace TorneMex.Cards.Shared
             // may arrive.
             for (var i = 0; i < _config.CardsPerPokerDraw; i++)
             {
-                if (_pokerHand.IsFull || !_poker.TryDraw(out var card))
+                if (_pokerHand.IsFull || !_pokerDeck.TryDraw(out var card))
                     break;
 
                 _pokerHand.Add(card);
@@ -121,10 +121,10 @@ namespace TorneMex.Cards.Shared
         /// <summary>
         /// A card that gets added goes into the draw pile at a random spot, not into the hand.
         /// </summary>
-        private void OnSpellCardAdded(SpellCardAddedSignal signal) => _spells.Add(signal.SpellCard);
+        private void OnSpellCardAdded(SpellCardAddedSignal signal) => _spellDeck.Add(signal.SpellCard);
 
-        private void OnSpellCardDiscarded(SpellCardDiscardedSignal signal) => _spells.Discard(signal.SpellCard);
+        private void OnSpellCardDiscarded(SpellCardDiscardedSignal signal) => _spellDeck.Discard(signal.SpellCard);
 
-        private void OnPokerCardDiscarded(PokerCardDiscardedSignal signal) => _poker.Discard(signal.Card);
+        private void OnPokerCardDiscarded(PokerCardDiscardedSignal signal) => _pokerDeck.Discard(signal.Card);
     }
 }
