@@ -54,7 +54,7 @@ namespace TorneMex.Cards.Spell.Data
             ReadOnlySpan<SpellEffect> siblingSpan = card.Effects;
             var config = effect.GetOrCreateBlob();
             var sfx = card.SfxOnPlay;
-            var passiveSfx = card.SfxOnHit;
+            var onHitSfx = card.SfxOnHit;
 
             // Any DeliveryType without a case here throws, so adding a delivery kind needs a
             // branch here as well.
@@ -63,7 +63,7 @@ namespace TorneMex.Cards.Spell.Data
                 DeliveryType.Aoe => CreateAoe(ecb, effect, config, origin, handStrength),
                 DeliveryType.Chain => CreateChain(ecb, config, origin, handStrength, sfx),
                 DeliveryType.PersistentAoe => CreatePersistentAoe(em, effect, config, origin, handStrength),
-                DeliveryType.Projectile => CreateProjectile(em, effect, config, origin, aimDirection, siblingSpan, handStrength, passiveSfx),
+                DeliveryType.Projectile => CreateProjectile(em, effect, config, origin, aimDirection, siblingSpan, handStrength, onHitSfx),
                 DeliveryType.Line => CreateLine(ecb, effect, config, origin, aimDirection, handStrength),
                 _ => throw new ArgumentOutOfRangeException(),
             };
