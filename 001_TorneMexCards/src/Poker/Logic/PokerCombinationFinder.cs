@@ -63,14 +63,14 @@ namespace TorneMex.Cards.Poker.Logic
             // Only the first suit with five or more cards is used, which is enough because at most
             // one suit can qualify in a hand of nine or fewer cards.
             var suitGroup = hand.GroupBy(c => c.Suit).FirstOrDefault(g => g.Count() >= StraightWidth);
-            var suitedFive = suitGroup?.ToList();
-            if (suitedFive != null)
+            var suitedCards = suitGroup?.ToList();
+            if (suitedCards != null)
             {
                 // For a flush, the five highest cards of that suit are kept.
-                result[PokerCombination.Flush] = suitedFive.OrderByDescending(c => HighValue(c.Rank)).Take(StraightWidth).ToList();
+                result[PokerCombination.Flush] = suitedCards.OrderByDescending(c => HighValue(c.Rank)).Take(StraightWidth).ToList();
                 // The straight flush is searched only inside the flush suit, so it cannot mix
                 // suits.
-                var straightFlush = FindStraight(suitedFive);
+                var straightFlush = FindStraight(suitedCards);
                 if (straightFlush != null)
                 {
                     result[PokerCombination.StraightFlush] = straightFlush;
