@@ -49,9 +49,9 @@ namespace TorneMex.Cards.Spell.Visuals
                 return;
             }
 
-            LocalTransform transform = _em.GetComponentData<LocalTransform>(_entity);
-            this.transform.position = (Vector3)transform.Position + _offset;
-            this.transform.rotation = transform.Rotation;
+            LocalTransform entityTransform = _em.GetComponentData<LocalTransform>(_entity);
+            transform.position = (Vector3)entityTransform.Position + _offset;
+            transform.rotation = entityTransform.Rotation;
         }
 
         /// <summary>
