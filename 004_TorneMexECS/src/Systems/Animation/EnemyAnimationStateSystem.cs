@@ -29,10 +29,9 @@ namespace TorneMex.ECS.Systems.Animation
                 SystemAPI.Query<RefRO<MoveSpeedData>, RefRW<AnimationStateData>>()
                     .WithAll<EnemyTag>())
             {
-                ref var a = ref anim.ValueRW;
                 // For example, EffectiveSpeed 3 gives 0.5. Anything at or above ReferenceSpeed
                 // clamps to 1, and a negative product clamps to 0.
-                a.Speed01 = math.saturate(move.ValueRO.EffectiveSpeed / ReferenceSpeed);
+                anim.ValueRW.Speed01 = math.saturate(move.ValueRO.EffectiveSpeed / ReferenceSpeed);
             }
         }
     }

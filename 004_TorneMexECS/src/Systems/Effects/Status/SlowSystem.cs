@@ -17,10 +17,8 @@ namespace TorneMex.ECS.Systems.Effects.Status
         [BurstCompile]
         public void OnUpdate(ref SystemState state)
         {
-            var job = new SlowApplyJob();
-
             // Chained to earlier jobs so slow values come after the status tick.
-            state.Dependency = job.ScheduleParallel(state.Dependency);
+            state.Dependency = new SlowApplyJob().ScheduleParallel(state.Dependency);
         }
     }
 }
