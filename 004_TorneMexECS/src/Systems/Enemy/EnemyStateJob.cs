@@ -21,11 +21,11 @@ namespace TorneMex.ECS.Systems.Enemy
         {
             // Squared distance avoids a square root; comparing against AttackRange squared gives
             // the same result, e.g. range 3 means Attack within 9 squared units.
-            float dist = math.distancesq(transform.Position, PlayerPosition);
+            float distSq = math.distancesq(transform.Position, PlayerPosition);
             float atkRange = stats.AttackRange;
             // At exactly the attack range the enemy attacks; a range of zero attacks only when
             // standing on the player.
-            aiState.Value = dist <= atkRange * atkRange ? EnemyAIState.Attack : EnemyAIState.Chase;
+            aiState.Value = distSq <= atkRange * atkRange ? EnemyAIState.Attack : EnemyAIState.Chase;
         }
     }
 }

@@ -37,8 +37,8 @@ namespace TorneMex.ECS.Systems.Enemy
             // command buffer has played back.
             if (!_spawned)
             {
-                var enemyEntity = SystemAPI.GetSingletonEntity<EnemyPrefabEntry>();
-                var entries = SystemAPI.GetBuffer<EnemyPrefabEntry>(enemyEntity);
+                var registryEntity = SystemAPI.GetSingletonEntity<EnemyPrefabEntry>();
+                var entries = SystemAPI.GetBuffer<EnemyPrefabEntry>(registryEntity);
                 // An empty buffer leaves _spawned false, so spawning is retried on each later
                 // update.
                 if (entries.IsEmpty)
