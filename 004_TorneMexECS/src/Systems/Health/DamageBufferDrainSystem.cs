@@ -10,9 +10,9 @@ using TorneMex.ECS.Components.Player;
 namespace TorneMex.ECS.Systems.Health
 {
     /// <summary>
-    /// Drains PendingDamageElement buffers:
+    /// Drains PendingDamage buffers:
     ///   - Reduces HealthData.Current
-    ///   - Writes a ScreenDamagePayload to the stream if source is a Player
+    ///   - Writes a DamageNumberEvent to the stream if the target is an enemy
     /// </summary>
     [UpdateInGroup(typeof(DamageBufferDrainSystemGroup), OrderFirst = true)]
     public partial struct DamageBufferDrainSystem : ISystem
