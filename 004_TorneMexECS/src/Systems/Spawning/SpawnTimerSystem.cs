@@ -19,9 +19,9 @@ namespace TorneMex.ECS.Systems.Spawning
         public void OnUpdate(ref SystemState state)
         {
             ref var timer    = ref SystemAPI.GetSingletonRW<SpawnTimerData>().ValueRW;
-                   // Adds scaled frame time; the accumulation system runs after this, so it sees
-                   // this frame's total.
-                   timer.ElapsedTime += state.WorldUnmanaged.Time.DeltaTime;
+            // Adds scaled frame time; the accumulation system runs after this, so it sees
+            // this frame's total.
+            timer.ElapsedTime += state.WorldUnmanaged.Time.DeltaTime;
         }
     }
 }
