@@ -1,3 +1,4 @@
+using TorneMex.ECS.Components.Status;
 using Unity.Entities;
 using Unity.Mathematics;
 
@@ -10,29 +11,29 @@ namespace TorneMex.ECS.Components.Delivery
         /// The same EffectBlob carries the settings for every delivery type; this request reads the
         /// fields that apply to area delivery.
         /// </summary>
-        public BlobAssetReference<global::TorneMex.ECS.Components.Status.EffectBlob> Config;
+        public BlobAssetReference<EffectBlob> Config;
         public float DamageMultiplier;
     }
 
     public struct ChainBounceEvent
     {
         public float3 WorldPos;
-        public global::FMOD.GUID SfxGuid;
+        public FMOD.GUID SfxGuid;
     }
 
     public struct ChainDeliveryRequest :IComponentData
     {
         public float3 Origin;
-        public BlobAssetReference<global::TorneMex.ECS.Components.Status.EffectBlob> Config;
+        public BlobAssetReference<EffectBlob> Config;
         public float DamageMultiplier;
-        public global::FMOD.GUID SfxGuid;
+        public FMOD.GUID SfxGuid;
     }
 
     public struct LineDeliveryRequest :IComponentData
     {
         public float3 Origin;
         public float3 Direction;
-        public BlobAssetReference<global::TorneMex.ECS.Components.Status.EffectBlob> Config;
+        public BlobAssetReference<EffectBlob> Config;
         public float DamageMultiplier;
     }
 
@@ -53,7 +54,7 @@ namespace TorneMex.ECS.Components.Delivery
         /// Increases each frame; a tick fires when it reaches TickInterval.
         /// </summary>
         public float TimeSinceLastTick;
-        public BlobAssetReference<global::TorneMex.ECS.Components.Status.EffectBlob> Config;
+        public BlobAssetReference<EffectBlob> Config;
         public float DamageMultiplier;
     }
 }

@@ -1,3 +1,4 @@
+using TorneMex.ECS.Components.Status;
 using Unity.Entities;
 using Unity.Mathematics;
 
@@ -21,12 +22,12 @@ namespace TorneMex.ECS.Components.Projectile
 
     public struct SpellProjectileChild : IBufferElementData
     {
-        public BlobAssetReference<global::TorneMex.ECS.Components.Status.EffectBlob> Config;
+        public BlobAssetReference<EffectBlob> Config;
     }
 
     public struct SpellProjectileHit :IComponentData
     {
-        public BlobAssetReference<global::TorneMex.ECS.Components.Status.EffectBlob> Config;
+        public BlobAssetReference<EffectBlob> Config;
         public float3 SpawnOrigin;
         /// <summary>
         /// Holds the squared hit radius, so a hit test can compare squared distances without a
@@ -39,12 +40,12 @@ namespace TorneMex.ECS.Components.Projectile
         /// </summary>
         public float MaxDistanceSq;
         public float DamageMultiplier;
-        public global::FMOD.GUID OnHitSfxGuid;
+        public FMOD.GUID OnHitSfxGuid;
     }
 
     public struct SpellProjectileHitEvent
     {
         public float3 Position;
-        public global::FMOD.GUID HitSfxGuid;
+        public FMOD.GUID HitSfxGuid;
     }
 }

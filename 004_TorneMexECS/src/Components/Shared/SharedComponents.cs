@@ -1,10 +1,11 @@
+using TorneMex.ECS.Components.Status;
 using Unity.Entities;
 
 namespace TorneMex.ECS.Components.Shared
 {
     public struct EntityTypeData :IComponentData
     {
-        public global::TorneMex.ECS.Components.Status.TargetType Value;
+        public TargetType Value;
     }
 
     public static class PhysicsLayers
