@@ -70,11 +70,11 @@ namespace TorneMex.ECS.Systems.Effects.Delivery
             if (nearestIndex < 0) return; // no qualifying enemy in range yet
 
             float3 enemyPos   = EnemyTransforms[nearestIndex].Position;
-            float3 hitNormal  = currentPos - movement.Direction; // approximate hit normal from travel direction
+            float3 sourcePos  = currentPos - movement.Direction; // approximate hit source, back along the travel direction
             Entity targetEnemy = Enemies[nearestIndex];
 
             // ── Apply on-hit status ────────────────────────────────────────────
-            StatusUtility.Apply(ref Ecb, sortKey, targetEnemy, ref effect, enemyPos, hitNormal, hit.DamageMultiplier);
+            StatusUtility.Apply(ref Ecb, sortKey, targetEnemy, ref effect, enemyPos, sourcePos, hit.DamageMultiplier);
 
             // The hit event uses the enemy's position rather than the projectile's, so the sound
             // plays at the target.
